@@ -100,6 +100,7 @@ namespace belmeto
             {
                 McuNameChanged();
             }
+            Global.mcu.RcodeDatas = _rollingCodeData;
             return true;
         }
 
@@ -123,7 +124,7 @@ namespace belmeto
                 _rollingCodeData.Datas.Clear();
                 for (i = 0; i < _rollingCodeData.Length; i++)
                 {
-                    _rollingCodeData.Datas.Add((byte)(44 + i));
+                    _rollingCodeData.Datas.Add(_allDatas[44 + i]);
                 }
             }
             else

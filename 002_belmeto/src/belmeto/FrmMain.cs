@@ -1550,7 +1550,7 @@ namespace belmeto
 					form = new Writer.View.FormUpdate_Writer8Pro();
 					break;
 				case WriterType.CMS_ICE8_PRO:
-					form = new Writer.View.FormUpdate_Ice8Pro();
+					form = new Writer.View.FormUpdate_Writer8Pro();
 					break;
                 case WriterType.BELMETO8_LITE:
                     form = new Writer.View.FormUpdate_Lite();

@@ -269,7 +269,7 @@ namespace belmeto
                 return err;
             }
             FrmOutput.Instance.LogAppend(WriterStrings.Verifying, Color.Black);
-            if(Global.mcu.McuType == MCUType.FLASH)
+            if(Global.mcu.McuCrafts == "FLASH")
             {
                 // Set before each check so mismatches are tagged with the section they came from.
                 invalidDatas.InvalidDataType = DataType.Rom;

@@ -148,7 +148,7 @@ namespace belmeto
                 );
 
                 //7 检索设备的设备路径名
-                IntPtr pDevicePathName = (IntPtr)((Int32)detailDataBuffer + 4);
+                IntPtr pDevicePathName = IntPtr.Add(detailDataBuffer, 4);
                 device_pathname = Marshal.PtrToStringAuto(pDevicePathName);
 
                 //8 将检索到的路径名赋给hid设备

@@ -45,7 +45,7 @@ namespace Writer.View
                         lbHardwareVer.Text = s_Mode + _hardverstr;
                         lbHardAppVer.Text = _appVerStr;
 
-                        if (Global.TarWriterType == ProductType.Writer)
+                        if (Global.TarWriterType == WriterType.BELMETO8_LITE)
                         {
                             // Hardware versions above 1 use the second image, whose version sits
                             // at 216 (0xD8), right after its 0xD0 stamp. Otherwise the version

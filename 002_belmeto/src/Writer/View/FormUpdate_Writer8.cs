@@ -428,7 +428,7 @@ namespace Writer.View
 				}
 				if (!WriteCodePage(temp, tcode++))
 				{
-					MessageBox.Show(belmeto.WriterStrings.UpgradeError, belmeto.WriterStrings.UpgradeError, MessageBoxButtons.OK);
+					MessageBox.Show(WriterStrings.UpgradeError, WriterStrings.UpgradeError, MessageBoxButtons.OK);
 					return;
 				}
 				finish++;
@@ -439,11 +439,11 @@ namespace Writer.View
 			WriteCodeUnlock(0xA5);
 			if (!VerifyCode(code))
 			{
-				MessageBox.Show(belmeto.WriterStrings.VerificationError, belmeto.WriterStrings.VerificationError, MessageBoxButtons.OK);
+				MessageBox.Show(WriterStrings.VerificationError, WriterStrings.VerificationError, MessageBoxButtons.OK);
 			}
 			else
 			{
-				MessageBox.Show(belmeto.WriterStrings.UpgradeComplete, belmeto.WriterStrings.UpgradeComplete, MessageBoxButtons.OK);
+				MessageBox.Show(WriterStrings.UpgradeComplete, WriterStrings.UpgradeComplete, MessageBoxButtons.OK);
 			}
 		}
 		private bool VerifyCode2(List<byte> code)
@@ -538,7 +538,7 @@ namespace Writer.View
 				}
 				if (!WriteCodePage(temp, tcode++))
 				{
-					MessageBox.Show(belmeto.WriterStrings.UpgradeError, belmeto.WriterStrings.UpgradeError, MessageBoxButtons.OK);
+					MessageBox.Show(WriterStrings.UpgradeError, WriterStrings.UpgradeError, MessageBoxButtons.OK);
 					return;
 				}
 				finish++;
@@ -548,11 +548,11 @@ namespace Writer.View
 			WriteCodeUnlock(0xA5);
 			if (!this.VerifyCode2(code))
 			{
-				MessageBox.Show(belmeto.WriterStrings.VerificationError, belmeto.WriterStrings.VerificationError, MessageBoxButtons.OK);
+				MessageBox.Show(WriterStrings.VerificationError, WriterStrings.VerificationError, MessageBoxButtons.OK);
 			}
 			else
 			{
-				MessageBox.Show(belmeto.WriterStrings.UpgradeComplete, belmeto.WriterStrings.UpgradeComplete, MessageBoxButtons.OK);
+				MessageBox.Show(WriterStrings.UpgradeComplete, WriterStrings.UpgradeComplete, MessageBoxButtons.OK);
 			}
 		}
 	}
