@@ -183,7 +183,7 @@ namespace WeifenLuo.WinFormsUI.Docking
 		{
 			for (int i = Controls.Count - 1; i >= 0; i--)
 				if (((DockPane)Controls[i]).TabCount == 0)
-					Controls.RemoveAt(i);
+					Controls[i].Dispose();
 			if (Splitter != null)
 				Splitter.Visible = Visible = Controls.Count > 0;
 			PerformLayout();
