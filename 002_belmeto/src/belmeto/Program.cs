@@ -1,5 +1,5 @@
 using System;
-using System.Threading;
+using System.IO;
 using System.Windows.Forms;
 
 namespace belmeto
@@ -9,11 +9,15 @@ namespace belmeto
         [STAThread]
         static void Main()
         {
-            bool createdNew;
-            using (Mutex mutex = new Mutex(true, "belmeto.single.instance", out createdNew))
+            // A lock on this file, held while the program runs, keeps a second instance out.
+            using (FileStream instanceLock = new FileStream(Path.Combine(Path.GetTempPath(), "belmeto.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
             {
                 ResourceService.Instance.LoadLanguageResources();
-                if (!createdNew)
+                try
+                {
+                    instanceLock.Lock(0, 1);
+                }
+                catch (IOException)
                 {
                     MessageBox.Show(Writer.WriterStrings.ProgramIsAlreadyRunning);
                     return;
