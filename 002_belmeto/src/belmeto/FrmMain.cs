@@ -350,7 +350,7 @@ namespace belmeto
 
 		private void menuExit_Click(object sender, EventArgs e)
 		{
-			this.Exit();
+			this.Close();
 		}
 
         private void menuAutoRun_Click(object sender, EventArgs e)
@@ -1484,6 +1484,10 @@ namespace belmeto
 			fcfg.UpdateCRCAndChecksum += _frmRom.UpdateCRCAndChecksum;
 			if (fcfg.ShowDialog() == DialogResult.OK)
 			{
+                // OK gave Global.mcu a new clone, so the data windows move to its lists.
+                this.UpdateHexByteProvider(DataType.Rom);
+                this.UpdateHexByteProvider(DataType.Eeprom);
+                this.UpdateHexByteProvider(DataType.BootRom);
                 if (Global.mcu.McuType == McuSeriesType.MCU51)
                 {
                     this.menuLoadCfGData.Enabled = true;
@@ -1789,7 +1793,8 @@ namespace belmeto
             // of OfflineOption1 through menuEnableRewrite.Checked.
             this.tslabelWriteMode.Visible = !isEnable;
             this.tscmbWriterMode.Visible = !isEnable;
-            this.tscmbWriterMode.SelectedIndex = 0;
+            if (isEnable)
+                this.tscmbWriterMode.SelectedIndex = 0;
             this.tslabelRewriteMode.Visible = isEnable;
             this.menuDisableRewrite.Checked = !isEnable;
             this.menuEnableRewrite.Checked = isEnable;
