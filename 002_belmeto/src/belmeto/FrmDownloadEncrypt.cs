@@ -42,7 +42,9 @@ namespace belmeto
             lbWriterID.Text = string.Format("{0:d}", ReadEcfgValue(ref index, 4));
             lbWriterCount.Text = string.Format("{0:d}", ReadEcfgValue(ref index, 2));
 
-            // The name is length-prefixed, with its characters stored at descending indices.
+            // The writer type byte is skipped. The name is length-prefixed, with its characters
+            // stored at descending indices.
+            index--;
             int nameLength = Global.mcu.EcfgDatas[index--];
             StringBuilder mcuName = new StringBuilder();
 

@@ -28,6 +28,7 @@ namespace belmeto
 		private System.Timers.Timer timer;
 		private DateTime _lastRead = DateTime.MinValue;
 		private FileSystemWatcher _fileSystemWatcher = new FileSystemWatcher();
+		private readonly object _watcherLock = new object();
 
 		public FrmMain()
 		{
@@ -310,7 +311,7 @@ namespace belmeto
 			SaveFileDialog saveFileDialog = new SaveFileDialog();
 			saveFileDialog.Title = Writer.WriterStrings.SaveEncryptFile;
 			saveFileDialog.FilterIndex = 0;
-			saveFileDialog.Filter = "*.exe|*.exe";
+			saveFileDialog.Filter = "*.ecfg|*.ecfg";
 			saveFileDialog.RestoreDirectory = true;
 			if (saveFileDialog.ShowDialog() == DialogResult.OK)
 			{
@@ -844,7 +845,9 @@ namespace belmeto
 		{
 			// Watches only this file name in its folder, for last-write changes as set in the
 			// constructor. _lastRead is the baseline, so a Changed event counts only once the
-			// timestamp has moved.
+			// timestamp has moved. It is stopped first, as Mono's running watcher keeps its old
+			// folder and filter.
+			_fileSystemWatcher.EnableRaisingEvents = false;
 			_fileSystemWatcher.Path = Path.GetDirectoryName(path);
 			_fileSystemWatcher.Filter = Path.GetFileName(path);
             _fileSystemWatcher.EnableRaisingEvents = true;
@@ -854,15 +857,19 @@ namespace belmeto
 		/// <summary>
 		/// Runs on a worker thread. One save can raise several Changed events, and comparing the
 		/// last-write time drops those with no new timestamp. Invoke blocks here until the question
-		/// is answered, and _lastRead is refreshed only afterwards.
+		/// is answered, and _lastRead is refreshed only afterwards. Mono raises the events of one
+		/// save on several threads at once, so they take turns under the lock.
 		/// </summary>
 		private void FileSystemWatcherChanged(object sender, FileSystemEventArgs e)
 		{
-			if (File.GetLastWriteTime(e.FullPath) != _lastRead)
+			lock (_watcherLock)
 			{
-                Action<string> method = this.ShowModifiedMessage;
-				this.Invoke(method,new object[] { e.FullPath });
-				_lastRead = File.GetLastWriteTime(e.FullPath);
+				if (File.GetLastWriteTime(e.FullPath) != _lastRead)
+				{
+					Action<string> method = this.ShowModifiedMessage;
+					this.Invoke(method,new object[] { e.FullPath });
+					_lastRead = File.GetLastWriteTime(e.FullPath);
+				}
 			}
 		}
 
@@ -891,7 +898,7 @@ namespace belmeto
 			}
 			else if (ext == ".hex")
 			{
-				processor = new HexFileDataProcessor(fileName, Global.mcu.McuType);
+				processor = new HexFileDataProcessor(fileName, Global.mcu.McuType, true);
 			}
 			else if (ext == ".cmx" || ext == ".scx" || ext == ".imx")
 			{
