@@ -165,7 +165,7 @@ namespace Tests
                 write = Combo(main, "tscmbWriterMode"), end = Combo(main, "tscmbEndMode"), start = Combo(main, "tscmbStartMode");
             CheckedListBox buzzers = App.Field<ToolStripCheckedListBox>(main, "toolStripCheckedListBox1").CheckedListBoxControl;
             App.Call(main, "tsmiEnableCfg_Click", null, E);
-            Assert.True(App.WaitFor(() => power.Enabled && erase.Enabled && data.Enabled && write.Enabled && end.Enabled && start.Enabled));
+            Assert.True(App.Run(() => power.Enabled && erase.Enabled && data.Enabled && write.Enabled && end.Enabled && start.Enabled));
 
             App.Call(main, "UpdatePowerItems", (byte)0x05);
             Assert.Equal(new[] { Global.POWER[0], Global.POWER[2] }, App.Run(() => power.Items.Cast<string>().ToArray()));

@@ -228,15 +228,11 @@ namespace Tests
                     .Select(name => App.Field<Label>(f, name).Text).ToArray();
                 App.Field<Button>(f, "btnDownload").PerformClick();
             };
-            var log = App.Field<RichTextBox>(FrmOutput.Instance, "rtbLog");
-            string earlier = App.Run(() => log.Text);
             Open(path);
             Assert.Equal(new[] { "BM8F4E", "12345678", "100", string.Format("RomCRC = 0x{0:X4}", Global.CodeCrc16),
                 string.Format("CfgCRC = 0x{0:X4}", Global.ConfigCrc16), string.Format("DatCRC = 0x{0:X4}", Global.EECrc16),
                 string.Format("CfgSum = 0x{0:X4}", Global.checkSum) }, shown);
             Assert.Contains(WriterStrings.Downloading, NewLog());
-            // The download clears the log; its earlier lines (the writer's, which StartTests reads) go back.
-            App.Run(() => log.Text = earlier + log.Text);
 
             // Another file under the .ecfg name is refused before the dialog.
             File.WriteAllBytes(path, Enumerable.Range(0, 64).Select(i => (byte)i).ToArray());

@@ -24,8 +24,7 @@ namespace Tests
 
             var state = App.Field<ToolStripStatusLabel>(main, "tsslConnectState");
             Assert.True(App.WaitFor(() => state.Text == Writer.WriterStrings.DeviceConnected));
-            var log = App.Field<RichTextBox>(FrmOutput.Instance, "rtbLog");
-            Assert.True(App.WaitFor(() => log.Text.Contains(Writer.WriterStrings.WriterID + Global.WriterId)));
+            Assert.True(App.WaitFor(() => Global.WriterId == "12345678"));
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace Tests
                 Environment.SetEnvironmentVariable("WRITER_BOOT", null);
                 Environment.SetEnvironmentVariable("WRITER_HW", null);
                 if (dialog != null)
-                    App.Call(dialog, "button3_Click", null, EventArgs.Empty);
+                    App.Run(() => dialog.Close());
                 Global.TarWriterType = WriterType.BELMETO8;
             }
         }
