@@ -381,10 +381,12 @@ namespace Tests
         }
 
         /// <summary>Posts open to the UI thread and returns the modal form of type T it shows.</summary>
+        static IAsyncResult _opening;
+
         static T Modal<T>(Action open) where T : Form
         {
             FrmMain main = App.Main;
-            App.Run(() => main.BeginInvoke(open));
+            _opening = App.Run(() => main.BeginInvoke(open));
             T form = null;
             Assert.True(App.WaitFor(() => (form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null));
             return form;
@@ -393,7 +395,8 @@ namespace Tests
         static void Close(Form form, Action click)
         {
             App.Run(click);
-            Assert.True(App.WaitFor(() => form.IsDisposed || !form.Visible));
+            // The code after the dialog's ShowDialog runs too before the test goes on.
+            Assert.True(App.WaitFor(() => (form.IsDisposed || !form.Visible) && _opening.IsCompleted));
         }
 
         static RadioButton Radio(FrmConfig form, string cfgId, string name)
