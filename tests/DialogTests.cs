@@ -386,6 +386,9 @@ namespace Tests
         static T Modal<T>(Action open) where T : Form
         {
             FrmMain main = App.Main;
+            // The writer poll pumps messages (DoEvents) inside its tick; a dialog closed inside it can
+            // leave Mono's modal loop waiting, so the poll rests while a dialog is open.
+            App.Field<System.Timers.Timer>(main, "timer").Enabled = false;
             _opening = App.Run(() => main.BeginInvoke(open));
             T form = null;
             Assert.True(App.WaitFor(() => (form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null));
@@ -397,6 +400,7 @@ namespace Tests
             App.Run(click);
             // The code after the dialog's ShowDialog runs too before the test goes on.
             Assert.True(App.WaitFor(() => (form.IsDisposed || !form.Visible) && _opening.IsCompleted));
+            App.Field<System.Timers.Timer>(App.Main, "timer").Enabled = true;
         }
 
         static RadioButton Radio(FrmConfig form, string cfgId, string name)
@@ -437,9 +441,12 @@ namespace Tests
         /// <summary>Chooses the MCU in FrmConfig and applies it with OK, as the user does.</summary>
         static void ConfigOk(string name)
         {
-            FrmConfig form = Modal<FrmConfig>(App.Main.Config_Click);
-            App.Run(() => App.Field<ComboBox>(form, "cmbMcu").SelectedItem = name);
-            Close(form, () => App.Field<Button>(form, "btnOK").PerformClick());
+            App.Dialogs[typeof(FrmConfig)] = form =>
+            {
+                App.Field<ComboBox>(form, "cmbMcu").SelectedItem = name;
+                App.Field<Button>(form, "btnOK").PerformClick();
+            };
+            App.Run(App.Main.Config_Click);
             Assert.Equal(name, Global.mcu.Name);
         }
 
