@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -124,6 +125,54 @@ namespace Tests
                 });
                 return _main;
             }
+        }
+
+        static IAsyncResult _opening;
+
+        /// <summary>
+        /// Posts open, a handler that shows a modal dialog, to the UI thread as a click does, with FrmMain's
+        /// writer poll resting until the handler has returned (Close or Answered). The poll's tick pumps
+        /// messages (DoEvents). FrmConfig and the update dialogs dispose themselves in FormClosed, which Mono
+        /// raises as soon as DialogResult is set, inside their modal loop; such a loop then ends only on a
+        /// WM_QUIT, and a tick that comes first takes it, so that ShowDialog never returns.
+        /// </summary>
+        public static void Open(Action open)
+        {
+            var timer = Field<System.Timers.Timer>(Main, "timer");
+            // OnTimerEvent enables the timer again when it ends, so it is stopped outside a tick.
+            Assert.True(WaitFor(() =>
+            {
+                if (new StackTrace().GetFrames().Any(f => f.GetMethod().Name == "OnTimerEvent"))
+                    return false;
+                bool resting = !timer.Enabled;
+                timer.Enabled = false;
+                return resting;
+            }));
+            _opening = Run(() => Main.BeginInvoke(open));
+        }
+
+        /// <summary>Opens as Open does and returns the visible form of type T that open shows.</summary>
+        public static T Modal<T>(Action open) where T : Form
+        {
+            Open(open);
+            T form = null;
+            Assert.True(WaitFor(() => (form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null));
+            return form;
+        }
+
+        /// <summary>Closes the dialog with click and waits until the code after its ShowDialog has run.</summary>
+        public static void Close(Form form, Action click)
+        {
+            Run(click);
+            Answered(() => form.IsDisposed || !form.Visible);
+        }
+
+        /// <summary>Waits until the handler that Open posted has returned (and the condition holds); rethrows what it threw.</summary>
+        public static void Answered(Func<bool> condition = null, int milliseconds = 5000)
+        {
+            Assert.True(WaitFor(() => _opening.IsCompleted && (condition == null || condition()), milliseconds));
+            Run(() => Field<System.Timers.Timer>(Main, "timer").Enabled = true);
+            Main.EndInvoke(_opening);
         }
 
         /// <summary>A private field of obj.</summary>

@@ -22,7 +22,7 @@ namespace Tests
         {
             FrmMain main = App.Main;
             App.SelectMcu("BM8F4E");
-            FrmConfig form = Modal<FrmConfig>(main.Config_Click);
+            FrmConfig form = App.Modal<FrmConfig>(main.Config_Click);
             Button ok = App.Field<Button>(form, "btnOK"), cancel = App.Field<Button>(form, "btnCancel");
             App.TakeMessages();
 
@@ -42,7 +42,7 @@ namespace Tests
                 App.Call(form, "Tb_Leave", id, E);
                 Assert.Equal("000012AB", id.Text);
             });
-            Close(form, () => ok.PerformClick());
+            App.Close(form, () => ok.PerformClick());
 
             Assert.Equal(new[] { 0x3D6F, 0x3FFE, 0x3FFF, 0x3FFF, 0x12AB, 0, 0x3FFF, 0x3FFF }, Global.mcu.CfgDataProcessor.ConfigDatas);
             Assert.Equal((4096 - 512) * 2, Global.mcu.RomDatas.Count);
@@ -59,7 +59,7 @@ namespace Tests
         {
             App.SelectMcu("BM8F4E");
             List<int> before = Global.mcu.CfgDataProcessor.ConfigDatas.ToList();
-            FrmConfig form = Modal<FrmConfig>(App.Main.Config_Click);
+            FrmConfig form = App.Modal<FrmConfig>(App.Main.Config_Click);
             Pick(form, "OSC", "XT");
             Pick(form, "BOOT", "NONE");
             App.Call(form, "btnReset_Click", null, E);
@@ -68,7 +68,7 @@ namespace Tests
             DataGridView grid = App.Field<DataGridView>(form, "dgvCfgEditor");
             App.Run(() => App.Field<ComboBox>(form, "cmbMcu").SelectedItem = "BM8M2");
             Assert.Equal(new[] { "OSC", "WDT", "PROTECT", "LVR", "ID" }, App.Run(() => grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value.ToString()).ToArray()));
-            Close(form, () => App.Field<Button>(form, "btnCancel").PerformClick());
+            App.Close(form, () => App.Field<Button>(form, "btnCancel").PerformClick());
 
             Assert.Equal("BM8F4E", Global.mcu.Name);
             Assert.Equal(before, Global.mcu.CfgDataProcessor.ConfigDatas);
@@ -80,7 +80,7 @@ namespace Tests
             App.SelectMcu("BM8F4E");
             Global.mcu.RcodeDatas = new RollingCodeDataBase();
             Global.mcu.RomDatas[0x22] = 0;   // the cell of address 0x11 already holds data
-            FormRollCode form = Modal<FormRollCode>(() => App.Call(App.Main, "tsbtnRCSet_Click", null, E));
+            FormRollCode form = App.Modal<FormRollCode>(() => App.Call(App.Main, "tsbtnRCSet_Click", null, E));
             App.TakeMessages();
             App.Run(() =>
             {
@@ -98,7 +98,7 @@ namespace Tests
             Enter(form, "tbStartValueHex", "12 34", "tbStartValueHex_Leave");
             Enter(form, "tbStep", "2");
             Assert.Equal("4660", App.Run(() => App.Field<TextBox>(form, "tbStartValueInt").Text));
-            Close(form, () => App.Call(form, "btnOK_Click", null, E));
+            App.Close(form, () => App.Call(form, "btnOK_Click", null, E));
             Assert.Equal(new[] { WriterStrings.RollingAddressUnequalWarning }, App.TakeMessages());
             RollingCodeDataBase rc = Global.mcu.RcodeDatas;
             Assert.True(rc.Enable);
@@ -106,10 +106,10 @@ namespace Tests
             Assert.Equal(new[] { 0x11, 0x10 }, rc.Address);
             Assert.Equal(new byte[] { 0x34, 0x12 }, rc.Datas);
 
-            FrmDownload download = Modal<FrmDownload>(() => App.Call(App.Main, "Download_Click"));
+            FrmDownload download = App.Modal<FrmDownload>(() => App.Call(App.Main, "Download_Click"));
             Assert.Contains("000010 000011", App.Run(() => App.Field<Label>(download, "lbRCAddrs").Text));
             Assert.Contains("12 34", App.Run(() => App.Field<Label>(download, "lbRCDatas").Text));
-            Close(download, () => download.DialogResult = DialogResult.Cancel);
+            App.Close(download, () => download.DialogResult = DialogResult.Cancel);
             Global.mcu.RcodeDatas = new RollingCodeDataBase();
         }
 
@@ -281,11 +281,11 @@ namespace Tests
         public void LanguageDialogSavesTheChoiceThatTheNextStartLoads()
         {
             string english = WriterStrings.DeviceConnected;
-            FrmUILanguage form = Modal<FrmUILanguage>(() => App.Call(App.Main, "menuUILanguage_Click", null, E));
+            FrmUILanguage form = App.Modal<FrmUILanguage>(() => App.Call(App.Main, "menuUILanguage_Click", null, E));
             ComboBox languages = App.Run(() => form.Controls.OfType<ComboBox>().Single());
             Assert.Equal(2, App.Run(() => languages.Items.Count));
             App.TakeMessages();
-            Close(form, () => { languages.SelectedIndex = 1; form.AcceptButton.PerformClick(); });
+            App.Close(form, () => { languages.SelectedIndex = 1; form.AcceptButton.PerformClick(); });
             Assert.Equal(new[] { WriterStrings.LanguageChangeMessage }, App.TakeMessages());
             Assert.Equal("zh-CN", FileAssist.GetKeyValue("Language", "Data", Path.Combine(App.Directory, "data", "data.dat")));
             try
@@ -308,9 +308,9 @@ namespace Tests
             ToolStripItemCollection help = App.Field<ToolStripMenuItem>(main, "menuHelp").DropDownItems;
             Assert.Equal("belmeto_User_Manual", help[0].Text);
             Assert.IsType<ToolStripSeparator>(help[1]);
-            FrmAbout about = Modal<FrmAbout>(() => App.Call(main, "menuAbout_Click", null, E));
+            FrmAbout about = App.Modal<FrmAbout>(() => App.Call(main, "menuAbout_Click", null, E));
             Assert.Contains(Global.SoftwareName + " " + Global.SoftwareVersion, App.Run(() => about.Controls.OfType<Label>().Single().Text));
-            Close(about, () => about.AcceptButton.PerformClick());
+            App.Close(about, () => about.AcceptButton.PerformClick());
 
             ToolStripMenuItem setting = App.Field<ToolStripMenuItem>(main, "menuSetting"), saveHex = App.Field<ToolStripMenuItem>(main, "menuSaveHex");
             ToolStripButton cfg = App.Field<ToolStripButton>(main, "tsbtnCfg");
@@ -380,29 +380,6 @@ namespace Tests
             Assert.Equal(2, baseList[3].CfgAttrList.Count);
         }
 
-        /// <summary>Posts open to the UI thread and returns the modal form of type T it shows.</summary>
-        static IAsyncResult _opening;
-
-        static T Modal<T>(Action open) where T : Form
-        {
-            FrmMain main = App.Main;
-            // The writer poll pumps messages (DoEvents) inside its tick; a dialog closed inside it can
-            // leave Mono's modal loop waiting, so the poll rests while a dialog is open.
-            App.Field<System.Timers.Timer>(main, "timer").Enabled = false;
-            _opening = App.Run(() => main.BeginInvoke(open));
-            T form = null;
-            Assert.True(App.WaitFor(() => (form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null));
-            return form;
-        }
-
-        static void Close(Form form, Action click)
-        {
-            App.Run(click);
-            // The code after the dialog's ShowDialog runs too before the test goes on.
-            Assert.True(App.WaitFor(() => (form.IsDisposed || !form.Visible) && _opening.IsCompleted));
-            App.Field<System.Timers.Timer>(App.Main, "timer").Enabled = true;
-        }
-
         static RadioButton Radio(FrmConfig form, string cfgId, string name)
         {
             DataGridView grid = App.Field<DataGridView>(form, "dgvCfgEditor");
@@ -441,12 +418,9 @@ namespace Tests
         /// <summary>Chooses the MCU in FrmConfig and applies it with OK, as the user does.</summary>
         static void ConfigOk(string name)
         {
-            App.Dialogs[typeof(FrmConfig)] = form =>
-            {
-                App.Field<ComboBox>(form, "cmbMcu").SelectedItem = name;
-                App.Field<Button>(form, "btnOK").PerformClick();
-            };
-            App.Run(App.Main.Config_Click);
+            FrmConfig form = App.Modal<FrmConfig>(App.Main.Config_Click);
+            App.Run(() => App.Field<ComboBox>(form, "cmbMcu").SelectedItem = name);
+            App.Close(form, () => App.Field<Button>(form, "btnOK").PerformClick());
             Assert.Equal(name, Global.mcu.Name);
         }
 

@@ -58,7 +58,8 @@ namespace Tests
                 typeof(FileDialog).GetMethod(path == null ? "OnClickCancelButton" : "OnClickOpenSaveButton", Private)
                     .Invoke(dialog, new object[] { null, EventArgs.Empty });
             };
-            App.Call(App.Main, handler, null, EventArgs.Empty);
+            App.Open(() => App.Call(App.Main, handler, null, EventArgs.Empty));
+            App.Answered(milliseconds: 30000);
         }
 
         static void Open(string path)

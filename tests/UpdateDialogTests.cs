@@ -48,7 +48,7 @@ namespace Tests
             Global.TarWriterType = type;
             Environment.SetEnvironmentVariable("WRITER_HW", hw.ToString());
             FrmMain main = App.Main;
-            main.BeginInvoke((Action)(() => App.Call(main, "menuUpdate_Click", null, EventArgs.Empty)));
+            App.Open(() => App.Call(main, "menuUpdate_Click", null, EventArgs.Empty));
             Form dialog = null;
             try
             {
@@ -75,7 +75,7 @@ namespace Tests
                 Environment.SetEnvironmentVariable("WRITER_BOOT", null);
                 Environment.SetEnvironmentVariable("WRITER_HW", null);
                 if (dialog != null)
-                    App.Run(() => dialog.Close());
+                    App.Close(dialog, dialog.Close);
                 Global.TarWriterType = WriterType.BELMETO8;
             }
         }

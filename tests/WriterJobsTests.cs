@@ -37,7 +37,8 @@ namespace Tests
                 App.Field<TextBox>(f, "tbWriterNum").Text = "7";
                 App.Field<Button>(f, "btnDownload").PerformClick();
             };
-            App.Call(main, "Download_Click");
+            App.Open(() => App.Call(main, "Download_Click"));
+            App.Answered(milliseconds: 30000);
         }
 
         static void WithEnv(string name, string value, Action action)
