@@ -77,10 +77,11 @@ namespace Tests
         [Fact]
         public void RollingCodeRefusesBadFieldsAndOkStoresWhatTheDownloadDialogShows()
         {
+            FrmMain main = App.Main;   // shown first, it loads its start MCU
             App.SelectMcu("BM8F4E");
             Global.mcu.RcodeDatas = new RollingCodeDataBase();
             Global.mcu.RomDatas[0x22] = 0;   // the cell of address 0x11 already holds data
-            FormRollCode form = App.Modal<FormRollCode>(() => App.Call(App.Main, "tsbtnRCSet_Click", null, E));
+            FormRollCode form = App.Modal<FormRollCode>(() => App.Call(main, "tsbtnRCSet_Click", null, E));
             App.TakeMessages();
             App.Run(() =>
             {
@@ -106,10 +107,14 @@ namespace Tests
             Assert.Equal(new[] { 0x11, 0x10 }, rc.Address);
             Assert.Equal(new byte[] { 0x34, 0x12 }, rc.Datas);
 
-            FrmDownload download = App.Modal<FrmDownload>(() => App.Call(App.Main, "Download_Click"));
+            FrmDownload download = App.Modal<FrmDownload>(() => App.Call(main, "Download_Click"));
             Assert.Contains("000010 000011", App.Run(() => App.Field<Label>(download, "lbRCAddrs").Text));
             Assert.Contains("12 34", App.Run(() => App.Field<Label>(download, "lbRCDatas").Text));
             App.Close(download, () => download.DialogResult = DialogResult.Cancel);
+
+            form = App.Modal<FormRollCode>(() => App.Call(main, "tsbtnRCSet_Click", null, E));   // reopened, it shows what OK kept
+            Assert.Equal(new[] { "12 34", "4660" }, App.Run(() => new[] { App.Field<TextBox>(form, "tbStartValueHex").Text, App.Field<TextBox>(form, "tbStartValueInt").Text }));
+            App.Close(form, form.Close);
             Global.mcu.RcodeDatas = new RollingCodeDataBase();
         }
 

@@ -106,12 +106,19 @@ namespace Tests
         }
 
         [Fact]
-        public void DisposeClosesTheDevice()
+        public void DisposeClosesTheDeviceAndStopsTheAttachmentTimer()
         {
             var hid = new UsbHidCommunicate(Vid, Pid);
+            var seen = new System.Collections.Concurrent.BlockingCollection<bool>();
+            hid.GetDeviceConnectStatus += seen.Add;
+            hid.SetDeviceConnetcTimer();
             Assert.True(hid.ConnectDevice());
+            Assert.True(seen.TryTake(out bool first, 3000) && first);
             hid.Dispose();
             Assert.Null(hid.Communicate(Request(0x02)));
+            Thread.Sleep(100);   // a tick already under way when Dispose ran
+            while (seen.TryTake(out first)) { }
+            Assert.False(seen.TryTake(out first, 1500));
         }
     }
 }

@@ -104,6 +104,8 @@ namespace TALDAREN.USBHid.Core
 
         public void Dispose()
         {
+            if (_devConnectTimer != null)
+                _devConnectTimer.Dispose();
             NativeMethods.hid_exit();
             NativeMethods.CloseHid();
         }

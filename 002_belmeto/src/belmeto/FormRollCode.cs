@@ -298,7 +298,6 @@ namespace belmeto
                 sb.Append(" 00");
             }
             _rcDefaultValueText = sb.ToString();
-            tbStartValueInt.Text = "0";
 
 
         }

@@ -25,6 +25,7 @@ namespace belmeto
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Global.Initialize();
+                Application.ThreadException += (sender, e) => Global.ShowError(e.Exception);
                 Application.Run(new FrmMain());
             }
         }
