@@ -90,9 +90,13 @@ namespace Tests
             });
             Enter(form, "tbStartAddr", "10 10", "tbStartAddr_Leave");
             Enter(form, "tbStartAddr", "10 FFFF", "tbStartAddr_Leave");
+            Enter(form, "tbStartAddr", "10 FFFFFFFF", "tbStartAddr_Leave");
             Enter(form, "tbStep", "0");
+            Enter(form, "tbStartValueInt", "1x");
+            App.Call(form, "VerifyRCData", App.Field<TextBox>(form, "tbStartValueInt"), 10);   // as typing in the decimal box does
             App.Call(form, "btnOK_Click", null, E);
-            Assert.Equal(new[] { WriterStrings.RollingAddressRepeatError, WriterStrings.RollingAddressExceedROMAdressRange, WriterStrings.InputError, WriterStrings.InputDataError }, App.TakeMessages());
+            Assert.Equal(new[] { WriterStrings.RollingAddressRepeatError, WriterStrings.RollingAddressExceedROMAdressRange, WriterStrings.RollingAddressExceedROMAdressRange,
+                WriterStrings.InputError, WriterStrings.InputFormatError, WriterStrings.InputDataError }, App.TakeMessages());
             Assert.True(App.Run(() => form.Visible));
 
             Enter(form, "tbStartAddr", "10 11", "tbStartAddr_Leave");
@@ -115,6 +119,23 @@ namespace Tests
             form = App.Modal<FormRollCode>(() => App.Call(main, "tsbtnRCSet_Click", null, E));   // reopened, it shows what OK kept
             Assert.Equal(new[] { "12 34", "4660" }, App.Run(() => new[] { App.Field<TextBox>(form, "tbStartValueHex").Text, App.Field<TextBox>(form, "tbStartValueInt").Text }));
             App.Close(form, form.Close);
+
+            // An ARM chip's start address must be a multiple of 4.
+            typeof(Mcu).GetProperty("McuType").SetValue(Global.mcu, McuSeriesType.ARM);
+            try
+            {
+                form = App.Modal<FormRollCode>(() => App.Call(main, "tsbtnRCSet_Click", null, E));
+                App.Run(() => App.Field<CheckBox>(form, "cbEnableRC").Checked = true);
+                Enter(form, "tbStartAddr", "000102", "tbStartAddr_Leave");
+                App.Call(form, "btnOK_Click", null, E);
+                Assert.Equal(new[] { WriterStrings.CodeAddressMust, WriterStrings.InputDataError }, App.TakeMessages());
+                Assert.True(App.Run(() => form.Visible));
+                App.Close(form, form.Close);
+            }
+            finally
+            {
+                typeof(Mcu).GetProperty("McuType").SetValue(Global.mcu, McuSeriesType.CMSCore);
+            }
             Global.mcu.RcodeDatas = new RollingCodeDataBase();
         }
 
@@ -131,6 +152,7 @@ namespace Tests
             Assert.All(datas, d => Assert.All(d, b => Assert.Equal(0, b)));
             App.Call(main, "menuFillWithRandom_Click", null, E);
             Assert.All(datas, d => Assert.Contains(d, b => b != 0));
+            Assert.Contains(Global.mcu.EeDatas.Where((b, i) => i % 2 == 1), b => b > 0x3F);   // 8-bit cells: no 14-bit high bytes
             App.Call(main, "menuFillWithFF_Click", null, E);
             Assert.True(Global.mcu.IsDefaultRomDatas() && Global.mcu.IsDefaultEeDatas() && Global.mcu.IsDefaultBootRomDatas());
             for (int i = 0; i < 3; i++)
@@ -367,6 +389,18 @@ namespace Tests
             otp.SetConfigDatas(new List<byte>(new byte[8]));
             otp.ResetConfigDatas();
             Assert.All(otp.CfgDataProcessor.ConfigDatas, w => Assert.Equal(0x3FFF, w));
+
+            // Default 0xFFFF with bit 15 of word 0 and bit 2 of word 1 locked to 0
+            ConfigDataProcessor locked = TestSeries("TBASE");
+            locked.ResetConfigDatas();
+            Assert.Equal(new[] { 0x7FFF, 0xFFFB, 0xFFFF, 0xFFFF }, locked.ConfigDatas);
+            ConfigDataBase boot = locked.GetCurConfigDataBase("BOOT");
+            int row = locked.CurCfgDataTable.FindIndex(c => c.CfgId == "BOOT");
+            locked.SetConfigDatas(1, boot);
+            Assert.Equal(1, locked.UpdateCurCfgDataTableOnRadioSelChanged(row, boot));
+            locked.SetConfigDatas(0, boot);   // 1K's bit 2 is locked, so no choice matches: the first is taken
+            Assert.Equal(0, locked.UpdateCurCfgDataTableOnRadioSelChanged(row, boot));
+            Assert.Equal(1024, locked.CurCfgDataTable[row].BootRomSize);
         }
 
         [Fact]
@@ -383,6 +417,14 @@ namespace Tests
             Assert.Contains(baseList, c => c.Id == "BOOT");
             Assert.Equal(4, baseList[1].CfgAttrList.Count);
             Assert.Equal(2, baseList[3].CfgAttrList.Count);
+
+            // A partly deleted boot option stays a boot area; each derived series has its own mask.
+            Assert.True(TestSeries("TFIRST").CurMcuConfig.ConfigDataBaseList.Single(c => c.Id == "BOOT").ValidBootArea);
+            XMLDataProcessor xml = XMLDataProcessor.Instance;
+            Func<string, int[]> mask = name => xml.MaskDatasList[xml.NameInfoList.Single(n => n.McuCfgSeries == name).McuMaskDatasId]
+                .SelectMany(p => p.Offsets).Select(o => (int)o).ToArray();
+            Assert.Equal(new[] { 0 }, mask("TFIRST"));
+            Assert.Equal(new[] { 1 }, mask("TSECOND"));
         }
 
         static RadioButton Radio(FrmConfig form, string cfgId, string name)
@@ -438,6 +480,21 @@ namespace Tests
                 mcu.InitDatas();
             });
             return mcu;
+        }
+
+        /// <summary>A series of tests/data/series.xml, read once beside the shipped one, with its default data.</summary>
+        static ConfigDataProcessor TestSeries(string name)
+        {
+            var cfg = new ConfigDataProcessor(McuSeriesType.CMSCore, new int[0]);
+            App.Run(() =>
+            {
+                if (!XMLDataProcessor.Instance.IsExistMcuCfgSeries(name))
+                    XMLDataProcessor.Instance.ReadXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "testdata", "series.xml"));
+                Assert.True(cfg.Initial(name));
+                cfg.SetDefaultConfigDatas();
+                cfg.InitialCurrentConfigDataTable();
+            });
+            return cfg;
         }
 
         static int Row(Mcu mcu, string cfgId)

@@ -138,6 +138,10 @@ namespace Tests
             Assert.Equal(3, Global.mcu.RcodeDatas.Step);
             Assert.Equal(0xE9, Global.OfflineOption0);
             Assert.Equal(0, App.Run(() => Control<ToolStripComboBox>("tscmbIncludeErase").SelectedIndex));
+
+            // A file that cannot be written is an error, not a silent success.
+            string folder = App.Directory;
+            Assert.Throws<UnauthorizedAccessException>(() => App.Run(() => new CfgFileDataProcessor(folder).SaveFile()));
         }
 
         [Fact]
@@ -185,6 +189,21 @@ namespace Tests
             Open(path);
             Assert.Equal(BitConverter.GetBytes(rom.Length), Shown("_frmRom").Take(4));
             Assert.Equal(rom.Take(16), Shown("_frmRom").Skip(12).Take(16));
+
+            // A word-addressed chip: its range is logged in words, and no address lies outside it.
+            App.SelectMcu("BM8F4E");
+            string words = Temp("words.hex");
+            File.WriteAllText(words, ":0400000000280128AB\r\n:00000001FF\r\n");
+            NewLog();
+            Open(words);
+            log = NewLog();
+            Assert.Contains(string.Format(WriterStrings.LoadROMDataAddressRange, 0, 1), log);
+            Assert.DoesNotContain(string.Format(WriterStrings.HexAddressExceedROMAddressRange, 0), log);
+
+            // Data above 64 KiB begins with the extended address of its start.
+            string high = Temp("high.hex");
+            App.Run(() => new HexFileDataProcessor(high, new List<byte> { 1, 2 }, 0x12000).SaveFile());
+            Assert.Equal(new[] { ":020000040001F9", ":022000000102DB", ":00000001FF" }, File.ReadAllLines(high));
         }
 
         [Fact]
@@ -351,6 +370,10 @@ namespace Tests
             App.Call(App.Main, "menuNew_Click", null, EventArgs.Empty);
             var hexBox = App.Field<HexBox>(App.Field<FrmHexEditor>(App.Main, "_frmRom"), "hexBox");
             App.Run(() => hexBox.ByteProvider.WriteByte(0, 0x42));
+            App.NextAnswer = DialogResult.Cancel;
+            Open(Sample("sample.bin"));
+            Assert.Equal(new[] { WriterStrings.SaveChangesQuestion }, App.TakeMessages());
+            Assert.Equal(0x42, Shown("_frmRom")[0]);   // the file is not opened over the edit
             App.NextAnswer = DialogResult.No;
             Open(Sample("sample.bin"));
             Assert.Equal(new[] { WriterStrings.SaveChangesQuestion }, App.TakeMessages());

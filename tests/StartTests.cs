@@ -41,6 +41,20 @@ namespace Tests
             var values = new List<string>();
             FileAssist.GetAllKeyValues("RecentFile", path, values);
             Assert.Equal(new[] { "c.bin", "b.hex" }, values);
+            FileAssist.SetKeyValue("RecentFile", "File2", "文件.cfg", path);
+            Assert.Equal("文件.cfg", FileAssist.GetKeyValue("RecentFile", "File2", path));
+
+            // Comments, lines without '=' and values holding '=' in the line readers
+            File.WriteAllText(path, "[Empty]\r\n[Files]\r\n; recent\r\nFile0=a=b.cfg\r\nnote\r\nFile1=c.hex\r\n");
+            FileAssist.GetAllKeyValues("Files", path, values);
+            Assert.Equal(new[] { "a=b.cfg", "c.hex" }, values);
+            var pairs = new Dictionary<string, string>();
+            FileAssist.GetKeyValuePairs("Empty", path, pairs);
+            Assert.Empty(pairs);
+            FileAssist.GetKeyValuePairs("Files", path, pairs);
+            Assert.Equal(new[] { "File0=a=b.cfg", "File1=c.hex" }, pairs.Select(p => p.Key + "=" + p.Value));
+            FileAssist.GetAllKey("Files", path, values);
+            Assert.Equal(new[] { "File0=a=b.cfg", "note", "File1=c.hex" }, values);
         }
 
         [Fact]

@@ -47,6 +47,8 @@ int HidD_GetPreparsedData(int h, int *preparsed)
     return 1;
 }
 
+int HidD_FreePreparsedData(int preparsed) { return dev(preparsed) >= 0; }
+
 int HidP_GetCaps(int preparsed, CAPS *c)
 {
     memset(c, 0, sizeof *c);

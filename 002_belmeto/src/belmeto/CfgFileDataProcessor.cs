@@ -242,7 +242,7 @@ namespace belmeto
                     binWrite.Close();
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
 
         }
 

@@ -165,7 +165,6 @@ namespace belmeto
             }
             //强制给CON0赋值，这样满足：boot config data写入后，用户读配置时会去CON0加扇区，而不是CON3减扇区。
             _configDatas[3] = 0xceff;
-            SetLimitedConfigDatas();
             int data;
             int target;
             byte bitValue;
@@ -204,8 +203,8 @@ namespace belmeto
                 targetCfg[pos.Index] = target;
             }
             // Words the mask table never names fall back to DefaultValue, so after this step the
-            // list holds only masked bits plus defaults. Indexes past the current list length
-            // throw.
+            // list holds only masked bits plus defaults, with the locked "default" bits forced on
+            // top. Indexes past the current list length throw.
             for (int ii = 0; ii < _curBaseInfo.Size; ii++)
             {
                 if (targetCfg.ContainsKey(ii))
@@ -217,6 +216,7 @@ namespace belmeto
                     _configDatas[ii] = _curBaseInfo.DefaultValue;
                 }
             }
+            SetLimitedConfigDatas();
 
         }
         /// <summary>
@@ -365,9 +365,8 @@ namespace belmeto
             {
                 throw new Exception("current mcu ConfigDataBase is null!");
             }
-            // Selects the first radio choice whose bits all match. When none matches, radioIndex
-            // ends up equal to CfgAttrList.Count, and the boot-area lookup below would then be out
-            // of range.
+            // Selects the first radio choice whose bits all match. When none matches, the first
+            // choice is selected and its bits are written, as GetConfigInfoPairsByDatas does.
             int radioIndex = 0;
             foreach (ConfigAttribute cfgAttr in curDataBase.CfgAttrList)
             {
@@ -389,6 +388,13 @@ namespace belmeto
                     break;
                 }
                 radioIndex++;
+            }
+            if (radioIndex == curDataBase.CfgAttrList.Count)
+            {
+                radioIndex = 0;
+                SetConfigDatas(0, curDataBase);
+                _curCfgDataTable[cfgIndex].SelRadioAttrIndex = 0;
+                _curCfgDataTable[cfgIndex].Path = _curCfgDataTable[cfgIndex].CfgId + "//" + _curCfgDataTable[cfgIndex].RadioAttrList[0];
             }
             if (curDataBase.ValidBootArea)
             {

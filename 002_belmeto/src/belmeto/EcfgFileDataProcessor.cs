@@ -75,7 +75,7 @@ namespace belmeto
 
                 EncryptionTool.TEAEncryptTool.Decrypt (datas);
                 
-                if (datas[0] != 0xff || datas[1] != 0xff
+                if (datas.Count < 10 || datas[0] != 0xff || datas[1] != 0xff
                     || datas[2] != 0xa5 || datas[3] != 0xa5
                     || datas[4] != 0x5a || datas[5] != 0x5a
                     || datas[6] != 0x55 || datas[7] != 0xaa

@@ -55,7 +55,7 @@ namespace belmeto {
                     {
                         string line = sr.ReadLine();
                         index = line.IndexOf(';');
-                        if (index > 0)
+                        if (index >= 0)
                         {
                             line = line.Substring(0, index);
                         }
@@ -157,10 +157,13 @@ namespace belmeto {
                         }
                         else
                         {
-                            if (found && (line.Length != 0))
+                            if (found && (line.Length != 0) && (line[0] != ';'))
                             {
-                                string[] sList = line.Split('=');
-                                keyList.Add(sList[1]);
+                                // The value is all that follows the first '='; a line without one
+                                // holds no value.
+                                string[] sList = line.Split(new char[] { '=' }, 2);
+                                if (sList.Length == 2)
+                                    keyList.Add(sList[1]);
                             }
 
                         }
@@ -221,8 +224,7 @@ namespace belmeto {
                 return string.Empty;
             }
             // Code page 0 is the system ANSI code page, matching the bytes the ANSI API returns.
-            string s = Encoding.GetEncoding(0).GetString(buffer);
-            str = s.Substring(0, i).Trim();
+            str = Encoding.GetEncoding(0).GetString(buffer, 0, i).Trim();
             return str;
         }
 
@@ -251,7 +253,7 @@ namespace belmeto {
                                 found = true;
                                 continue;
                             }
-                            else if (kvp.Count > 0)
+                            else if (found)
                                 break;
                         }
                         else if (found)
@@ -262,10 +264,11 @@ namespace belmeto {
                                     continue;
                                 else
                                 {
-                                    string[] sList = line.Split('=');
-                                    // A duplicate key or a line without '=' throws. The catch then
-                                    // logs it and keeps the pairs already added.
-                                    kvp.Add(sList[0], sList[1]);
+                                    string[] sList = line.Split(new char[] { '=' }, 2);
+                                    // A line without '=' is skipped. A duplicate key throws; the
+                                    // catch then logs it and keeps the pairs already added.
+                                    if (sList.Length == 2)
+                                        kvp.Add(sList[0], sList[1]);
                                 }
                             }
                         }

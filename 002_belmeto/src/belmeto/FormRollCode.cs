@@ -238,8 +238,9 @@ namespace belmeto
                     tb.ForeColor = Color.Black;
                     if (DataType.Data == type)
                     {
+                        // The decimal box now shows this value, so an earlier decimal error is gone.
                         _error.Remove(ERROR_TYPE.HEXVALUE_ERROR);
-
+                        _error.Remove(ERROR_TYPE.DECVALUE_ERROR);
                     }
                     else if (DataType.Address == type)
                     {
@@ -417,6 +418,15 @@ namespace belmeto
             ISet<int> addressSet = new HashSet<int>();
             for (int i = strAddr.Length - 1; i >= 0; i--)
             {
+                // An address of more than six hex digits lies past every memory: the rolling code
+                // keeps three bytes of each address.
+                if (strAddr[i].TrimStart('0').Length > 6)
+                {
+                    Global.ShowError(isrom ? WriterStrings.RollingAddressExceedROMAdressRange : WriterStrings.RollingAddressExceedDataAdressRange);
+                    tb.ForeColor = Color.Red;
+                    _error.Add(ERROR_TYPE.ADDRESS_ERROR);
+                    return false;
+                }
                 // Repeated addresses are refused. The tokens have already passed the hex-digit
                 // check in ValidateRcodeText.
                 if (!addressSet.Add(Convert.ToInt32(strAddr[i], 16)))
@@ -436,6 +446,7 @@ namespace belmeto
                 {
                     Global.ShowError(String.Format("{0}", WriterStrings.CodeAddressMust));
                     tb.ForeColor = Color.Red;
+                    _error.Add(ERROR_TYPE.ADDRESS_ERROR);
                     return false;
                 }
                 for (int i = 1; i < addrLen; i++)
@@ -688,6 +699,7 @@ namespace belmeto
                     {
                         tbStartValueInt.Text = Convert.ToString(startValInt);
                         tbStartValueInt.BackColor = Color.White;
+                        _error.Remove(ERROR_TYPE.DECVALUE_ERROR);
                     }
                 }
                 return isOk;
@@ -829,6 +841,10 @@ namespace belmeto
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                _tipFrmConfiguration.Dispose();
             }
             base.Dispose(disposing);
         }

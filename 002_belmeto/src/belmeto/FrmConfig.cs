@@ -85,11 +85,12 @@ namespace belmeto
 
 				_clbAttrList.Clear();
 				_rbtnlAttrList.Clear();
+				_tbList.Clear();
 				_attrColumnInfo.Clear();
 				foreach (Control ctl in dgvCfgEditor.Controls.OfType<Control>().ToList())
 				{
 					ctl.GetType().ToString();
-					if (ctl.GetType() == typeof(ColorCodedCheckedListBox) | ctl.GetType() == typeof(RadioButtonList))
+					if (ctl.GetType() == typeof(ColorCodedCheckedListBox) | ctl.GetType() == typeof(RadioButtonList) | ctl.GetType() == typeof(TextBox))
 					{
 						dgvCfgEditor.Controls.Remove(ctl);
 					}
@@ -125,7 +126,7 @@ namespace belmeto
 			}
 			catch (Exception ex)
 			{
-				ex.ToString();
+				Global.ShowError(ex);
 			}
 		}
 
@@ -269,7 +270,7 @@ namespace belmeto
 			}
 			catch (Exception ex)
 			{
-				ex.ToString();
+				Global.ShowError(ex);
 			}
 		}
 

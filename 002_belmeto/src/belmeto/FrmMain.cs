@@ -46,7 +46,7 @@ namespace belmeto
 			Rectangle rect = Screen.PrimaryScreen.WorkingArea;
 			int scrWidth = this.Width >= rect.Width ? rect.Width : this.Width;
 			int scrHight = this.Height >= rect.Height ? rect.Height : this.Height;
-			this.Location = new Point((rect.Width - scrWidth) / 2, (rect.Height - scrHight) / 2);
+			this.Location = new Point(rect.X + (rect.Width - scrWidth) / 2, rect.Y + (rect.Height - scrHight) / 2);
 			this.Size = new Size(scrWidth, scrHight);
 
 			this._run = new Run();
@@ -223,7 +223,7 @@ namespace belmeto
 			this.SetEraseControlStatus();
 			Global.mcu.RcodeDatas = new RollingCodeDataBase();
 			//对OTP类型MCU进行写入模式初始化
-			if (string.Compare(Global.mcu.McuCrafts, "OTP", true) == 0)
+			if (Global.IsEnableReWriteMode && string.Compare(Global.mcu.McuCrafts, "OTP", true) == 0)
 			{
 				this.InitRewriteMode(true);
 			}
@@ -742,7 +742,8 @@ namespace belmeto
 				return;
 			}
 
-			CheckDataChanged();
+			if (!CheckDataChanged())
+				return;
 			IFileDataProcessor processor = GetFileDataProcessor(filePath);
 			// An .ecfg file is not shown in the hex windows. After ReadDatas succeeds it goes
 			// straight to the encrypted download, and the return skips the file watcher and the
@@ -925,13 +926,18 @@ namespace belmeto
 		/// <summary>
 		/// Check whether there is any data in the data_bin file and ask whether it has been saved if the data has been modified
 		/// </summary>
-		private void CheckDataChanged()
+		private bool CheckDataChanged()
 		{
-			// Only Yes saves. The pending hex changes are applied after any answer, so the same
-			// edits are not asked about again.
+			// Only Yes saves. Cancel returns false, keeping the edits pending and the file unopened;
+			// after Yes or No the pending hex changes are applied, so the same edits are not asked
+			// about again.
 			if (this._frmRom.HexBoxHasChanges() || this._frmEEPRom.HexBoxHasChanges() || this._frmBootRom.HexBoxHasChanges())
 			{
 				DialogResult result = MessageBox.Show(Writer.WriterStrings.SaveChangesQuestion, Global.SoftwareName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
+				if (result == DialogResult.Cancel)
+				{
+					return false;
+				}
 				if (result == DialogResult.Yes)
 				{
 					this.SaveFile();
@@ -940,6 +946,7 @@ namespace belmeto
 				this._frmEEPRom.HexBoxApplyChange();
 				this._frmBootRom.HexBoxApplyChange();
 			}
+			return true;
 		}
 
 		private void UpdateRecentFileMenu()
@@ -1586,6 +1593,7 @@ namespace belmeto
 			FormRollCode frmSetRollingCode = new FormRollCode();
             frmSetRollingCode.Icon = this.Icon;
             frmSetRollingCode.ShowDialog();
+            frmSetRollingCode.Dispose();
         }
 
         /// <summary>
@@ -1689,6 +1697,7 @@ namespace belmeto
             var op = new OpenFileDialog();
             op.FileName = "McuConfig.xml";
             op.Filter = @"(*.xml)|*.xml";
+            op.RestoreDirectory = true;
             if (op.ShowDialog() == DialogResult.OK)
             {
                 this.ReadConfigDataFile(op.FileName);

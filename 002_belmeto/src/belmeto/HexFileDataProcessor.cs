@@ -468,8 +468,15 @@ namespace belmeto
             int dataLen                     = datas.Count;
             int currentDataLenPerLine       = 0;
             StringBuilder stringBuilder     = new StringBuilder();
-            int orgAdrr                     = 0;
-            int addr                        = _startAdress;
+            int orgAdrr                     = _startAdress & ~0xFFFF;
+            int addr                        = _startAdress & 0xFFFF;
+
+            // A start above 64 KiB begins with the type 04 record of its upper address bits.
+            if (orgAdrr != 0)
+            {
+                string strBase = string.Format("02000004{0:X4}", (orgAdrr >> 0x10));
+                stringBuilder.AppendFormat(":{0}{1:X2}\r\n", strBase, GetChecksum(strBase));
+            }
 
             while (indexOfData < dataLen)
             {
@@ -551,7 +558,7 @@ namespace belmeto
 
         /// <summary>
         /// Returns a copy. For Mcu_1B the byte addresses become word addresses, for example byte
-        /// 0x1FFF becomes word 0xFFF. Integer division truncates toward zero, so -1 comes out as 0.
+        /// 0x1FFF becomes word 0xFFF. The shift keeps the -1 of "none" as -1.
         /// </summary>
         public AddressInfoOfHexFile GetAddressInfo(DataType dataType)
         {
@@ -564,9 +571,9 @@ namespace belmeto
 
             if (_mcuType == McuSeriesType.Mcu_1B)
             {
-                addressInfoOfHexFile.StartDataAddr = _addrInfos[dataType].StartDataAddr / 2;
-                addressInfoOfHexFile.EndDataAddr = _addrInfos[dataType].EndDataAddr / 2;
-                addressInfoOfHexFile.AbandonAddr = _addrInfos[dataType].AbandonAddr / 2;
+                addressInfoOfHexFile.StartDataAddr = _addrInfos[dataType].StartDataAddr >> 1;
+                addressInfoOfHexFile.EndDataAddr = _addrInfos[dataType].EndDataAddr >> 1;
+                addressInfoOfHexFile.AbandonAddr = _addrInfos[dataType].AbandonAddr >> 1;
             }
             else
             {

@@ -64,8 +64,8 @@ namespace belmeto
             // bytes 6 and 7 both map to key 3.
             tmpIndex = index / 2;
 
-            // An even index with no following byte falls through both branches and records "0000"
-            // for both sides. The mcuDatas index is not bounds-checked here.
+            // An even index with no following byte is recorded as that byte alone. The mcuDatas
+            // index is not bounds-checked here.
             if ((index % 2 == 0) && (index + 1 < datas.Count))
             {
                 // Little-endian pairing: low byte first, high byte shifted by 8. Bytes 0x34, 0x12
@@ -77,6 +77,11 @@ namespace belmeto
             {
                 dataTmp = datas[index - 1] + (datas[index] << 8);
                 mcuDataTmp = mcuDatas[mcuDataIndex - 1] + (mcuDatas[mcuDataIndex] << 8);
+            }
+            else
+            {
+                dataTmp = datas[index];
+                mcuDataTmp = mcuDatas[mcuDataIndex];
             }
             
 

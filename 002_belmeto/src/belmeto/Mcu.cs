@@ -477,7 +477,8 @@ namespace belmeto
             {
                 int nextNum = Global.ro.Next(HexMcu) & HexMcu;
                 EeDatas[i++] = (byte)(nextNum & 0xff);
-                if (McuType == McuSeriesType.CMSCore)
+                // Cell width here follows EEBitNum, matching InitEeDatas.
+                if (EEBitNum > 8 && EEBitNum <= 16)
                 {
                     EeDatas[i++] = (byte)((nextNum >> 8) & 0xff);
                 }

@@ -403,7 +403,7 @@ namespace belmeto
             {
                 if (!this.VerifyEedata(Global.CMD_READ_EEDATA, invalidDatas))
                 {
-                    return E_ERROR_TYPE.ERROR_SEND_EEDATA;
+                    return E_ERROR_TYPE.ERROR_VERIFY;
                 }
                 // The 50 ms delays around the log update space out the USB traffic before the stop
                 // command.

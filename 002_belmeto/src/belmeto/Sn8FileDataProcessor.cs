@@ -65,6 +65,11 @@ namespace belmeto
         public bool ReadDatas()
         {
             ReadFileData();
+            // A file too short to hold the whole ROM image is refused.
+            if (_allDatas.Count < RomDataOffset + Global.mcu.RomDatas.Count)
+            {
+                return false;
+            }
 
             for (int i = 0; i < 8; i++)
             {

@@ -83,6 +83,7 @@ namespace belmeto
             try
             {
                 Winapi.CloseHandle(myDeviceHandle);
+                myDeviceHandle = -1;
             }
             catch (System.Exception)
             {
@@ -93,7 +94,8 @@ namespace belmeto
 
         /// <summary>
         /// Enumerates present HID interfaces and opens each one in turn. On a match it returns with
-        /// myDeviceHandle still open on that device.
+        /// myDeviceHandle still open on that device; a handle left open by an earlier search is
+        /// closed first.
         /// </summary>
         private bool FindTheHid(int VendorID, int ProductID)
         {
@@ -107,6 +109,12 @@ namespace belmeto
             int Length = 0;
             System.Guid HidGuid = new System.Guid();
             UInt32 n = 0;
+
+            if (myDeviceHandle != -1)
+            {
+                Winapi.CloseHandle(myDeviceHandle);
+                myDeviceHandle = -1;
+            }
 
             //1 获得系统层级标识符  hid guid系统使用的一个标识符，用于识别hid设备（适配器）
             Winapi.HidD_GetHidGuid(ref HidGuid);
@@ -150,6 +158,7 @@ namespace belmeto
                 //7 检索设备的设备路径名
                 IntPtr pDevicePathName = IntPtr.Add(detailDataBuffer, 4);
                 device_pathname = Marshal.PtrToStringAuto(pDevicePathName);
+                Marshal.FreeHGlobal(detailDataBuffer);
 
                 //8 将检索到的路径名赋给hid设备
                 myDeviceHandle = Winapi.CreateFile
@@ -180,12 +189,10 @@ namespace belmeto
                             // The handle of the matching device is left open.
                             break;
                         }
-                        else
-                        {
-                            //关闭未找到的设备的访问句柄
-                            Winapi.CloseHandle(myDeviceHandle);
-                        }
                     }
+                    //关闭未找到的设备的访问句柄
+                    Winapi.CloseHandle(myDeviceHandle);
+                    myDeviceHandle = -1;
                 }
 
                 //迭代所有设备
@@ -193,8 +200,9 @@ namespace belmeto
                 
             }//while
 
-            // The list is destroyed before returning, but hDevInfo keeps its old value.
+            // The list is destroyed before returning, and hDevInfo no longer names it.
             Winapi.SetupDiDestroyDeviceInfoList(hDevInfo);
+            hDevInfo = IntPtr.Zero;
 
             return deviceFound;
         }
@@ -231,8 +239,12 @@ namespace belmeto
             Returns: an array of HIDP_VALUE_CAPS structures.
                      Each structure defines the capabilities of one value.
             */
-            byte[] u = new byte[1024];
-            Winapi.HidP_GetValueCaps(HIDP_REPORT_TYPE.HidP_Input, u, ref devCaps.NumberInputValueCaps, preparsed_data);
+            // The buffer holds the 72-byte HIDP_VALUE_CAPS of every input value, and the count
+            // the call writes back goes to a copy, not to devCaps.
+            short valueCapsLength = devCaps.NumberInputValueCaps;
+            byte[] u = new byte[valueCapsLength * 72];
+            Winapi.HidP_GetValueCaps(HIDP_REPORT_TYPE.HidP_Input, u, ref valueCapsLength, preparsed_data);
+            Winapi.HidD_FreePreparsedData(preparsed_data);
 
         }
 
@@ -333,7 +345,7 @@ namespace belmeto
         public void StartUsb()
         {
             // Must follow a successful CheckDeviceConnect. Capabilities are read with the handle
-            // from FindTheHid before the path is opened again and the handle is overwritten.
+            // from FindTheHid, which is closed before the path is opened again.
             if (device_myDeviceDetected)
             {
                 // used in later operations for checking the device.
@@ -349,6 +361,7 @@ namespace belmeto
                 //* File attributes and flags. */
                 //* Handle to a template file. */
 
+                Winapi.CloseHandle(myDeviceHandle);
                 myDeviceHandle = Winapi.CreateFile(device_pathname,//Examples of MyDevicePathName: "\\\\?\\Vid_04d8&Pid_0021"
                         GENERIC_READ | GENERIC_WRITE,//hid设备模式 读写
                         FILE_SHARE_READ | FILE_SHARE_WRITE,//hid设备共享模式 可读可写

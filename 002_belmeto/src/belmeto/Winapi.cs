@@ -87,6 +87,9 @@ namespace belmeto
         public static extern int HidD_GetPreparsedData(int HidDeviceObject, ref int PreparsedData);
 
         [DllImport("hid.dll")]
+        public static extern int HidD_FreePreparsedData(int PreparsedData);
+
+        [DllImport("hid.dll")]
         public static extern int HidP_GetCaps(int PreparsedData, ref HIDP_CAPS Capabilities);
 
         [DllImport("hid.dll")]

@@ -128,7 +128,9 @@ namespace belmeto
                                             string tmpStr = reader.GetAttribute("name");
                                             // No base info is added for a derived series, so
                                             // derived names share the size and default value of
-                                            // the base series before them.
+                                            // the base series before them. Each derived series
+                                            // reads its mask into a list of its own.
+                                            inheritMaskDatas = new List<DataPosition>();
                                             ReadInheritSeriesNode(reader, mcuCfg.ConfigDataBaseList, inheritMaskDatas);
                                             if (inheritMaskDatas.Count > 0)
                                             {
@@ -617,7 +619,7 @@ namespace belmeto
         /// <summary>
         /// Walks the base configs in order. A config without change info goes through Global.Clone
         /// whole, and a delAll config is dropped. Any other config is rebuilt with its Id, its
-        /// Describe and the attributes whose state is 1.
+        /// Describe, its ValidBootArea and the attributes whose state is 1.
         /// </summary>
         private void DelCfgDataBase(List<ConfigDataBase> baseCfgDatas,List<InheritChangeInfo> changeInfoList, List<ConfigDataBase> cfgDatas)
         {
@@ -644,6 +646,7 @@ namespace belmeto
                         ConfigDataBase tmpCfg = new ConfigDataBase();
                         tmpCfg.Id = baseCfgDatas[i].Id;
                         tmpCfg.Describe = baseCfgDatas[i].Describe;
+                        tmpCfg.ValidBootArea = baseCfgDatas[i].ValidBootArea;
                         for (j = 0; j < changeInfoList[k].AttrStateList.Count; j++)
                         {
                             if (changeInfoList[k].AttrStateList[j] == 1)

@@ -181,7 +181,8 @@ namespace Writer.View
             sendbuf[0] = 0x03;
             _cmsbootsim.UsbSetProtocol(ref sendbuf);
             _cmsbootsim.WriteReport(sendbuf);
-            if (_cmsbootsim.ReadReport() == null || _cmsbootsim.UsbCheckProtocol(ref ret) == false)
+            ret = _cmsbootsim.ReadReport();
+            if (ret == null || _cmsbootsim.UsbCheckProtocol(ref ret) == false)
                 return false;
             return true;
         }
@@ -283,7 +284,12 @@ namespace Writer.View
             // before any request.
             _cmsbootsim.StartUsb();
             // 0x5a is sent before writing. 0xa5 is sent only after verification passes.
-            WriteCodeUnlock(0x5a);
+            if (WriteCodeUnlock(0x5a) == false)
+            {
+                MessageBox.Show(WriterStrings.UpgradeError, WriterStrings.UpgradeError,
+                    MessageBoxButtons.OK);
+                return;
+            }
 
             buffer[pagesize] = (byte)crc;
             buffer[pagesize + 1] = (byte)(crc >> 8);
@@ -422,7 +428,12 @@ namespace Writer.View
             length = (uint)buffer.Count;
 
             _cmsbootsim.StartUsb();
-            WriteCodeUnlock(0x5a);
+            if (WriteCodeUnlock(0x5a) == false)
+            {
+                MessageBox.Show(WriterStrings.UpgradeError, WriterStrings.UpgradeError,
+                    MessageBoxButtons.OK);
+                return;
+            }
 
             buffer[0xD0] = (byte)crc;
             buffer[0xD1] = (byte)(crc >> 8);

@@ -411,7 +411,11 @@ namespace Writer.View
 			int page_sum = code.Length / PAGESIZE + 1;
 			cnt = 0;
 			// Page writes are bracketed by 0x5A before and 0xA5 after.
-			WriteCodeUnlock(0x5a);
+			if (!WriteCodeUnlock(0x5a))
+			{
+				MessageBox.Show(WriterStrings.UpgradeError, WriterStrings.UpgradeError, MessageBoxButtons.OK);
+				return;
+			}
 			while (code.Length > cnt)
 			{
 				if (code.Length - cnt > PAGESIZE)
@@ -520,7 +524,11 @@ namespace Writer.View
 
 			int page_sum = code.Count / PAGESIZE + 1;
 			cnt = 0;
-			WriteCodeUnlock(0x5a);
+			if (!WriteCodeUnlock(0x5a))
+			{
+				MessageBox.Show(WriterStrings.UpgradeError, WriterStrings.UpgradeError, MessageBoxButtons.OK);
+				return;
+			}
 			while (code.Count > cnt)
 			{
 				if (code.Count - cnt > PAGESIZE)

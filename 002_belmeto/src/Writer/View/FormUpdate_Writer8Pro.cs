@@ -363,7 +363,8 @@ namespace Writer.View
             inbuffer[0] = 3;
             _cmsbootsim.UsbSetProtocol(ref inbuffer);
             _cmsbootsim.WriteReport(inbuffer);
-            if ((_cmsbootsim.ReadReport() == null) ||
+            outbuffer = _cmsbootsim.ReadReport();
+            if ((outbuffer == null) ||
                   !(_cmsbootsim.UsbCheckProtocol(ref outbuffer)))
             {
                 return false;
@@ -458,7 +459,11 @@ namespace Writer.View
 
             // The 0x5A call comes before the page writes and the 0xA5 call after them, so the
             // writes sit between the two.
-            WriteCodeUnlock(0x5A);
+            if (false == WriteCodeUnlock(0x5A))
+            {
+                MessageBox.Show(WriterStrings.UpgradeError, WriterStrings.UpgradeError, MessageBoxButtons.OK);
+                return false;
+            }
 
             while (code.Count > nonwrite)
             {
