@@ -11,6 +11,10 @@ namespace belmeto
 			{
 				components.Dispose();
 			}
+			if (disposing)
+			{
+				_tipInfo.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 
