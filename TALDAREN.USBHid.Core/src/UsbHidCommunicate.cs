@@ -40,7 +40,7 @@ namespace TALDAREN.USBHid.Core
         {
             _devConnectTimer = new System.Timers.Timer();
             _devConnectTimer.Interval = 500.0;
-            _devConnectTimer.Elapsed += new ElapsedEventHandler(OnIsDeviceConnected);
+            _devConnectTimer.Elapsed += OnIsDeviceConnected;
             _devConnectTimer.AutoReset = true;
             _devConnectTimer.Enabled = true;
         }
