@@ -16,7 +16,7 @@ namespace belmeto
 		private const int RECENT_OPEN_FILE_COUNT = 5;
 		private Run _run;
 		private bool usbConnect = false;
-		private bool hidden = false;
+		private bool isBusy = false;
 
 		private FrmHexEditor _frmRom = new FrmHexEditor(DataType.Rom);
 		private FrmHexEditor _frmEEPRom = new FrmHexEditor(DataType.Eeprom);
@@ -768,7 +768,7 @@ namespace belmeto
 						this._run.DownloadEncrypt();
 						tspbRun.Value = 0;
 						this.timer.Enabled = true;
-						this.hidden = false;
+						this.isBusy = false;
 					}
 				}
 				return;
@@ -1003,24 +1003,24 @@ namespace belmeto
 
 		private void OpenFile_Click()
 		{
-			// hidden is a busy flag. While a dialog or device operation runs, a second open, save
+			// isBusy is a busy flag. While a dialog or device operation runs, a second open, save
 			// or device command through these paths is ignored, because DoEvents in the progress
 			// updates can deliver clicks meanwhile.
-			if (!hidden)
+			if (!isBusy)
 			{
-				hidden = true;
+				isBusy = true;
 				this.OpenFile();
-				hidden = false;
+				isBusy = false;
 			}
 		}
 
 		private void SaveFile_Click()
 		{
-			if (!hidden)
+			if (!isBusy)
 			{
-				hidden = true;
+				isBusy = true;
 				this.SaveFile();
-				hidden = false;
+				isBusy = false;
 			}
 		}
 
@@ -1388,7 +1388,7 @@ namespace belmeto
 		{
 			// Connection polling stops while a device operation runs. DoEvents lets the cleared
 			// log and bar repaint before the blocking call. EndWork turns the timer back on and
-			// clears hidden.
+			// clears isBusy.
 			this.timer.Enabled = false;
 			tspbRun.Value = 0;
 			FrmOutput.Instance.ClearLog();
@@ -1402,7 +1402,7 @@ namespace belmeto
 		{
 			tspbRun.Value = 0;
 			this.timer.Enabled = true;
-			this.hidden = false;
+			this.isBusy = false;
 		}
 
 		/// <summary>
@@ -1412,9 +1412,9 @@ namespace belmeto
 		{
             // (byte) of -1 gives 255 when the power text matches no POWER entry.
             Global.OnlinePowerSel = (byte)Global.GetSelectedIndex(Global.POWER, this.tscmbPower.Text.ToString());
-			if (!hidden)
+			if (!isBusy)
 			{
-                hidden = true;
+                isBusy = true;
 				this.StartWork_ClearOutput();
 				this._run.ReadData();
 				this.EndWork();
@@ -1427,9 +1427,9 @@ namespace belmeto
 		private void Verify_Click()
 		{
             Global.OnlinePowerSel = (byte)Global.GetSelectedIndex(Global.POWER, this.tscmbPower.Text.ToString());
-			if (!hidden)
+			if (!isBusy)
 			{
-                hidden = true;
+                isBusy = true;
                 this.StartWork_ClearOutput();
                 this._run.Verify();
                 this.EndWork();
@@ -1442,9 +1442,9 @@ namespace belmeto
 		private void VerifyEE_Click()
 		{
             Global.OnlinePowerSel = (byte)Global.GetSelectedIndex(Global.POWER, this.tscmbPower.Text.ToString());
-			if (!hidden)
+			if (!isBusy)
 			{
-                hidden = true;
+                isBusy = true;
                 this.StartWork_ClearOutput();
                 this._run.VerifyEE();
                 this.EndWork();
@@ -1457,9 +1457,9 @@ namespace belmeto
 		public void ReadEeprom()
 		{
             Global.OnlinePowerSel = (byte)Global.GetSelectedIndex(Global.POWER, this.tscmbPower.Text.ToString());
-			if (!hidden)
+			if (!isBusy)
 			{
-                hidden = true;
+                isBusy = true;
                 this.StartWork_ClearOutput();
                 this._run.ReadEeprom();
                 this.EndWork();
@@ -1469,9 +1469,9 @@ namespace belmeto
 		public void ReadProtectMcuInfo()
 		{
 			Global.OnlinePowerSel = (byte)Global.GetSelectedIndex(Global.POWER, this.tscmbPower.Text.ToString());
-			if (!hidden)
+			if (!isBusy)
 			{
-				hidden = true;
+				isBusy = true;
 				this.StartWork_ClearOutput();
 				this._run.ReadProtectMcuInfo();
 				this.EndWork();
@@ -1526,9 +1526,9 @@ namespace belmeto
                 Icon = this.Icon,
             };
 
-            if (frmdownload.ShowDialog() == DialogResult.OK && this.hidden == false)
+            if (frmdownload.ShowDialog() == DialogResult.OK && this.isBusy == false)
             {
-                this.hidden = true;
+                this.isBusy = true;
                 this.timer.Enabled = false;
                 tspbRun.Value = 0;
                 FrmOutput.Instance.ClearLog();
@@ -1536,7 +1536,7 @@ namespace belmeto
                 this._run.Download();
                 tspbRun.Value = 0;
                 this.timer.Enabled = true;
-                this.hidden = false;
+                this.isBusy = false;
             }
         }
 
