@@ -43,11 +43,11 @@ namespace belmeto
 			// The window is shrunk to fit the primary working area and centred in it. Example: a
 			// 1400x800 form on a 1366x728 area becomes 1366x728 at (0, 0), and a 1000x600 form is
 			// placed at (183, 64).
-			Rectangle rect = Screen.PrimaryScreen.WorkingArea;
-			int scrWidth = this.Width >= rect.Width ? rect.Width : this.Width;
-			int scrHight = this.Height >= rect.Height ? rect.Height : this.Height;
-			this.Location = new Point(rect.X + (rect.Width - scrWidth) / 2, rect.Y + (rect.Height - scrHight) / 2);
-			this.Size = new Size(scrWidth, scrHight);
+			Rectangle workingArea = Screen.PrimaryScreen.WorkingArea;
+			int formWidth = this.Width >= workingArea.Width ? workingArea.Width : this.Width;
+			int formHeight = this.Height >= workingArea.Height ? workingArea.Height : this.Height;
+			this.Location = new Point(workingArea.X + (workingArea.Width - formWidth) / 2, workingArea.Y + (workingArea.Height - formHeight) / 2);
+			this.Size = new Size(formWidth, formHeight);
 
 			this._run = new Run();
 			this._run.ConfigDataChanged += UpdateConfigView;
