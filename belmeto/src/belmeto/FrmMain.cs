@@ -1694,13 +1694,13 @@ namespace belmeto
 
         private void MenuLoadCfGData_Click(object sender, EventArgs e)
         {
-            var op = new OpenFileDialog();
-            op.FileName = "McuConfig.xml";
-            op.Filter = @"(*.xml)|*.xml";
-            op.RestoreDirectory = true;
-            if (op.ShowDialog() == DialogResult.OK)
+            var openFileDialog = new OpenFileDialog();
+            openFileDialog.FileName = "McuConfig.xml";
+            openFileDialog.Filter = @"(*.xml)|*.xml";
+            openFileDialog.RestoreDirectory = true;
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                this.ReadConfigDataFile(op.FileName);
+                this.ReadConfigDataFile(openFileDialog.FileName);
             }
         }
 
