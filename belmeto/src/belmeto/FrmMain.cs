@@ -1069,7 +1069,7 @@ namespace belmeto
 			this.tscmbStartMode.Items.AddRange(Global.START_METHOD);
 			// DefaultStartMode is used directly as the combo index, so it must lie within
 			// START_METHOD.
-			this.tscmbStartMode.SelectedIndex = (int)Global.DefaultStartMode;
+			this.tscmbStartMode.SelectedIndex = Global.DefaultStartMode;
 
 			this.toolStripCheckedListBox1.Margin = new Padding(5, 10, 0, 5);
 			this.toolStripCheckedListBox1.CheckedListBoxControl.CheckOnClick = true;
