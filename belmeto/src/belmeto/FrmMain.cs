@@ -1169,8 +1169,7 @@ namespace belmeto
 			if (hasIcon)
 			{
 				//Set form icon
-				Icon icon = new Icon(Global.Logo_icon);
-				this.Icon = icon;
+				this.Icon = new Icon(Global.Logo_icon);
 
 				tsslInfo.Text = "";  //If only the logo is left, do not display Dalratia Co.,Ltd.
 			}
@@ -1298,8 +1297,7 @@ namespace belmeto
 			if (Global.IsEnableReWriteMode)
 			{
                 value = (Global.OfflineOption1 & 0x10) >> 4;
-                Boolean isEnable = (value == 1);
-                this.SetRewriteMode(isEnable);
+                this.SetRewriteMode(value == 1);
 			}
 			else
 			{
