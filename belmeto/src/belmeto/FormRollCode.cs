@@ -38,7 +38,7 @@ namespace belmeto
         private TextBox tbStep;
         private Button btnOK;
         private TextBox tbStartValueInt;
-        private ToolTip _tipFrmConfiguration = new ToolTip();
+        private ToolTip _toolTip = new ToolTip();
         /// <summary>
         /// Entries here block OK, while entries in _warning only show a message.
         /// </summary>
@@ -377,11 +377,11 @@ namespace belmeto
         {
             if (Global.mcu.McuType == McuSeriesType.ARM)
             {
-                _tipFrmConfiguration.Show(WriterStrings.RcAddressTipARM, sender as TextBox);
+                _toolTip.Show(WriterStrings.RcAddressTipARM, sender as TextBox);
             }
             else
             {
-                _tipFrmConfiguration.Show(WriterStrings.RcAddressTip, sender as TextBox);
+                _toolTip.Show(WriterStrings.RcAddressTip, sender as TextBox);
 
             }
         }
@@ -580,7 +580,7 @@ namespace belmeto
 
         private void tbStartValueHex_MouseHover(object sender, EventArgs e)
         {
-            _tipFrmConfiguration.Show(WriterStrings.RcDataHexTip, sender as TextBox);
+            _toolTip.Show(WriterStrings.RcDataHexTip, sender as TextBox);
         }
         private void tbStartValueHex_TextChanged(object sender, EventArgs e)
         {
@@ -766,7 +766,7 @@ namespace belmeto
 
         private void tbStartValueInt_MouseHover(object sender, EventArgs e)
         {
-            _tipFrmConfiguration.Show(WriterStrings.RcDataIntTip, sender as TextBox);
+            _toolTip.Show(WriterStrings.RcDataIntTip, sender as TextBox);
         }
 
         private void tbStep_TextChanged(object sender, EventArgs e)
@@ -793,7 +793,7 @@ namespace belmeto
 
         private void tbStep_MouseHover(object sender, EventArgs e)
         {
-            _tipFrmConfiguration.Show(WriterStrings.RcStepTip, sender as TextBox);
+            _toolTip.Show(WriterStrings.RcStepTip, sender as TextBox);
         }
 
         /// <summary>
@@ -844,7 +844,7 @@ namespace belmeto
             }
             if (disposing)
             {
-                _tipFrmConfiguration.Dispose();
+                _toolTip.Dispose();
             }
             base.Dispose(disposing);
         }
