@@ -187,24 +187,24 @@ namespace belmeto
             {
                 bool isOk = true;
                 StringBuilder sb = new StringBuilder();
-                string[] strAddr = text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] tokens = text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 uint startValInt = 0;
                 // A start value needs exactly one token per byte. A non-ARM address needs one
                 // address per byte, and an ARM address accepts a single start address.
-                if (DataType.Data == type && strAddr.Length != byteLength || (DataType.Address == type && Global.mcu.McuType != McuSeriesType.ARM && strAddr.Length != byteLength) || (DataType.Address == type && Global.mcu.McuType == McuSeriesType.ARM && strAddr.Length > 1))
+                if (DataType.Data == type && tokens.Length != byteLength || (DataType.Address == type && Global.mcu.McuType != McuSeriesType.ARM && tokens.Length != byteLength) || (DataType.Address == type && Global.mcu.McuType == McuSeriesType.ARM && tokens.Length > 1))
                 {
 
                     isOk = false;
                 }
                 else
                 {
-                    for (int i = 0; i < strAddr.Length; i++)
+                    for (int i = 0; i < tokens.Length; i++)
                     {
                         sb.Clear();
                         // The quantifier equals the token length, so this unanchored match
                         // succeeds only when every character of the token is a hex digit.
-                        sb.AppendFormat("[A-Fa-f0-9]{0}{1}{2}", '{', strAddr[i].Length, '}');
-                        isOk = Regex.IsMatch(strAddr[i], sb.ToString());
+                        sb.AppendFormat("[A-Fa-f0-9]{0}{1}{2}", '{', tokens[i].Length, '}');
+                        isOk = Regex.IsMatch(tokens[i], sb.ToString());
                         if (!isOk)
                         {
                             break;
@@ -215,11 +215,11 @@ namespace belmeto
                             {
                                 // A token above FF, such as "123", overflows a byte and lands in
                                 // the catch below.
-                                byte val = Convert.ToByte(strAddr[i], 16);
+                                byte val = Convert.ToByte(tokens[i], 16);
                                 // The first token is the most significant byte, so "12 34" gives
                                 // (0x12 << 8) + 0x34 = 4660. The decimal box is refreshed after
                                 // every byte and ends with the full value.
-                                startValInt = startValInt + (((uint)val) << (8 * (strAddr.Length - i - 1)));
+                                startValInt = startValInt + (((uint)val) << (8 * (tokens.Length - i - 1)));
                                 tbStartValueInt.Text = Convert.ToString(startValInt);
                             }
                             catch (Exception) //转换出错，找出具体位置提示
@@ -771,12 +771,12 @@ namespace belmeto
 
         private void tbStep_TextChanged(object sender, EventArgs e)
         {
-            byte temp = 0;
+            byte step = 0;
             if (tbStep.Text.Length == 0)
             {
                 return;
             }
-            else if (byte.TryParse(tbStep.Text.Trim(), out temp) && (temp >= 1 && temp <= 255))
+            else if (byte.TryParse(tbStep.Text.Trim(), out step) && (step >= 1 && step <= 255))
             {
                 (sender as TextBox).ForeColor = Color.Black;
                 _error.Remove(ERROR_TYPE.STEP_ERROR);
@@ -811,8 +811,8 @@ namespace belmeto
             {
                 // Digits only: signs, inner spaces and hex letters fail. The empty match is ruled
                 // out by the check above.
-                Regex reg1 = new Regex("^[0-9]*$");
-                return reg1.IsMatch(s);
+                Regex digitsOnly = new Regex("^[0-9]*$");
+                return digitsOnly.IsMatch(s);
             }
         }
         /// <summary>
