@@ -76,7 +76,7 @@ namespace belmeto
         {
             //初始化滚动码配置
             cbEnableRC.Checked = Global.mcu.RcodeDatas.Enable;
-            cmbRCPos.SelectedIndex = (int)Global.mcu.RcodeDatas.Position;
+            cmbRCPos.SelectedIndex = Global.mcu.RcodeDatas.Position;
             // Assigning SelectedIndex fires cmbBytes_SelectedIndexChanged, which fills the boxes
             // with defaults and sets the step to 1. The saved values are written below, so they
             // must stay after this line or the defaults would replace them.

@@ -376,7 +376,7 @@ namespace belmeto
         public int SetConfigDatas(string cfgId, int cfgIndex, int attrIndex, ref int realSelIndex)
         {
             ConfigDataBase cfgItem = _cfgDataProcessor.GetCurConfigDataBase(cfgId);
-            _cfgDataProcessor.SetConfigDatas(attrIndex, cfgItem, (List<int>)null);
+            _cfgDataProcessor.SetConfigDatas(attrIndex, cfgItem, null);
             realSelIndex = _cfgDataProcessor.UpdateCurCfgDataTableOnRadioSelChanged(cfgIndex, cfgItem);
             return _cfgDataProcessor.IsExistConflict();
         }
