@@ -574,8 +574,7 @@ namespace belmeto
                 return;
 
             }
-            string value = tb.Text.Trim();
-            ValidateRcodeText(value, tb, _lastSelIndex + 1, DataType.Data);
+            ValidateRcodeText(tb.Text.Trim(), tb, _lastSelIndex + 1, DataType.Data);
         }
 
         private void tbStartValueHex_MouseHover(object sender, EventArgs e)
