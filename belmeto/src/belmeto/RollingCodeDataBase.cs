@@ -91,25 +91,25 @@ namespace belmeto
             _step = step;
             _position = position;
             _enable = enable;
-            string[] strArry = null;
+            string[] tokens = null;
             /*对地址列表的分割*/
             addresses=addresses.Trim();
-            strArry = addresses.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            tokens = addresses.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             _length = length;
             _address.Clear();
-            for (int i = (strArry.Length - 1); i >= 0; i--)
+            for (int i = (tokens.Length - 1); i >= 0; i--)
             {
-                _address.Add(Convert.ToInt32(strArry[i], 16));
+                _address.Add(Convert.ToInt32(tokens[i], 16));
             }
            
             /*对数据列表的分割*/
 
-            strArry = null;
-            strArry = datas.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            tokens = null;
+            tokens = datas.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             _datas.Clear();
-            for (int i = (strArry.Length - 1); i >= 0; i--)
+            for (int i = (tokens.Length - 1); i >= 0; i--)
             {
-                _datas.Add(Convert.ToByte(strArry[i], 16));
+                _datas.Add(Convert.ToByte(tokens[i], 16));
             }
         }
 
