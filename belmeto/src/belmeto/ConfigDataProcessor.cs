@@ -787,12 +787,12 @@ namespace belmeto
             }
             for (int i = 0; i < _curMcuConfig.ConflictInfo.Count; i++)
             {
-                bool flag = false;
+                bool pathFound = false;
                 // A conflict group applies only when every path in it is found among the current
                 // selections. The first path that is missing ends the group.
                 foreach (string path in _curMcuConfig.ConflictInfo[i])
                 {
-                    flag = false;
+                    pathFound = false;
                     foreach (CurrentConfigData curData in _curCfgDataTable)
                     {
                         // A path holding ";" is a checkbox list, so it is tested by substring with
@@ -802,26 +802,26 @@ namespace belmeto
                         {
                             if (curData.Path.Contains(path + ";"))
                             {
-                                flag = true;
+                                pathFound = true;
                                 break;
                             }
                             continue;
                         }
                         if (curData.Path.Equals(path))
                         {
-                            flag = true;
+                            pathFound = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!pathFound)
                     {
                         break;
                     }
                 }
                 // Returns the index of the first conflict group whose paths are all selected, or
-                // -1 when none is. An empty group leaves flag false, so it never reports a
+                // -1 when none is. An empty group leaves pathFound false, so it never reports a
                 // conflict.
-                if (flag)
+                if (pathFound)
                 {
                     return i;
                 }
