@@ -841,14 +841,14 @@ namespace belmeto
             }
             if (index < _curMcuConfig.ConflictInfo.Count)
             {
-                StringBuilder path = new StringBuilder();
-                foreach (string str in _curMcuConfig.ConflictInfo[index])
+                StringBuilder conflictMsg = new StringBuilder();
+                foreach (string path in _curMcuConfig.ConflictInfo[index])
                 {
-                    path.Append(str.Replace("//", ": "));
-                    path.Append(", ");
+                    conflictMsg.Append(path.Replace("//", ": "));
+                    conflictMsg.Append(", ");
                 }
-                path.Append(Writer.WriterStrings.ConfigConflictMsg);
-                return path.ToString();
+                conflictMsg.Append(Writer.WriterStrings.ConfigConflictMsg);
+                return conflictMsg.ToString();
             }
             return null;
         }
