@@ -601,20 +601,20 @@ namespace belmeto
             _configDatas.Clear();
             if (_mcuType == McuSeriesType.M0516)
             {
-                int dataIndex1 = 0; //低位为偶数,高位为奇数
-                int dataIndex2 = 0;
+                int highByteIndex = 0; //低位为偶数,高位为奇数
+                int lowByteIndex = 0;
                 for (int i = 0; i < CfgSize; i++)
                 {
                     // The low byte sits at the even offset and the high byte at the odd one. For
                     // example, bytes 0x34, 0x12 become the word 0x1234. A trailing unpaired byte
                     // is ignored.
-                    dataIndex2 = i * 2 + offset;
-                    dataIndex1 = i * 2 + 1 + offset;
-                    if (dataIndex1 >= datas.Count)
+                    lowByteIndex = i * 2 + offset;
+                    highByteIndex = i * 2 + 1 + offset;
+                    if (highByteIndex >= datas.Count)
                     {
                         break;
                     }
-                    _configDatas.Add((datas[dataIndex1] << 8) + datas[dataIndex2]);
+                    _configDatas.Add((datas[highByteIndex] << 8) + datas[lowByteIndex]);
                 }
             }
             else
