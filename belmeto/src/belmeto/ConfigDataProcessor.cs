@@ -284,14 +284,14 @@ namespace belmeto
                     }
 
                     int count = 0;
-                    int tempVal;
+                    int bitValue;
                     foreach (ConfigAttrData attrData in cfgAttr.CheckAttrDataList)
                     {
                         // An attribute matches only when every listed bit equals its Bitvalue. XOR
                         // yields 1 on the first mismatch, and the loop stops there, so count is
                         // only ever 0 or 1. An empty CheckAttrDataList always counts as a match.
-                        tempVal = (configDatas[attrData.Index] >> attrData.Offset) & 1;
-                        count += tempVal ^ attrData.Bitvalue;
+                        bitValue = (configDatas[attrData.Index] >> attrData.Offset) & 1;
+                        count += bitValue ^ attrData.Bitvalue;
                         if (count != 0)
                         {
                             break;
@@ -371,11 +371,11 @@ namespace belmeto
             foreach (ConfigAttribute cfgAttr in curDataBase.CfgAttrList)
             {
                 int count = 0;
-                int tempVal;
+                int bitValue;
                 foreach (ConfigAttrData attrData in cfgAttr.CheckAttrDataList)
                 {
-                    tempVal = (_configDatas[attrData.Index] >> attrData.Offset) & 1;
-                    count += tempVal ^ attrData.Bitvalue;
+                    bitValue = (_configDatas[attrData.Index] >> attrData.Offset) & 1;
+                    count += bitValue ^ attrData.Bitvalue;
                     if (count != 0)
                     {
                         break;
@@ -518,11 +518,11 @@ namespace belmeto
             }
             ConfigAttribute cfgAttr = curDataBase.CfgAttrList[attrIndex];
             int count = 0;
-            int tempVal;
+            int bitValue;
             foreach (ConfigAttrData attrData in cfgAttr.CheckAttrDataList)
             {
-                tempVal = (_configDatas[attrData.Index] >> attrData.Offset) & 1;
-                count += tempVal ^ attrData.Bitvalue;
+                bitValue = (_configDatas[attrData.Index] >> attrData.Offset) & 1;
+                count += bitValue ^ attrData.Bitvalue;
                 if (count != 0)
                 {
                     break;
