@@ -125,7 +125,7 @@ namespace belmeto
                                         }
                                         else if (reader.Name == "InheritSeries")
                                         {
-                                            string tmpStr = reader.GetAttribute("name");
+                                            string inheritCfgSeriesStr = reader.GetAttribute("name");
                                             // No base info is added for a derived series, so
                                             // derived names share the size and default value of
                                             // the base series before them. Each derived series
@@ -140,7 +140,7 @@ namespace belmeto
                                             // The base mask count is passed so that a derived
                                             // series without a mask of its own still gets a mask
                                             // index instead of -1.
-                                            CreateMcuNameInfo(tmpStr, baseMaskDatas.Count, inheritMaskDatas.Count);
+                                            CreateMcuNameInfo(inheritCfgSeriesStr, baseMaskDatas.Count, inheritMaskDatas.Count);
                                         }
                                     }
                                 }//end while
