@@ -526,55 +526,54 @@ namespace belmeto
 			}
 
 			Rectangle rect;
-			int rowIndex = 0;
+			int controlIndex = 0;
 			for (i = 0; i < _curRowNum; i++)
 			{
-				// Despite its name, this is an index into the control list for the row's kind, not
-				// a grid row.
-				rowIndex = _attrColumnInfo[i].ControlIndex;
+				// This is an index into the control list for the row's kind, not a grid row.
+				controlIndex = _attrColumnInfo[i].ControlIndex;
 				//************（处理列表复选框控件）************
 				if (_attrColumnInfo[i].DispType == ConfigAttrDispType.CheckBox)
 				{
 					// Rows grow to fit the control plus a 5-pixel margin but never shrink.
-					if (dgvCfgEditor.Rows[i].Height < _clbAttrList[rowIndex].PreferredHeight + 5)
+					if (dgvCfgEditor.Rows[i].Height < _clbAttrList[controlIndex].PreferredHeight + 5)
 					{
-						dgvCfgEditor.Rows[i].Height = _clbAttrList[rowIndex].PreferredHeight + 5;
+						dgvCfgEditor.Rows[i].Height = _clbAttrList[controlIndex].PreferredHeight + 5;
 					}
-					_clbAttrList[rowIndex].Height = _clbAttrList[rowIndex].PreferredHeight;
+					_clbAttrList[controlIndex].Height = _clbAttrList[controlIndex].PreferredHeight;
 					rect = dgvCfgEditor.GetCellDisplayRectangle(CHECKEDLISTBOX_COLUMN_INDEX, i, false);
 					// The offsets keep the control inside the cell borders.
-					_clbAttrList[rowIndex].Left = rect.Left + 1;
-					_clbAttrList[rowIndex].Top = rect.Top + 1;
-					_clbAttrList[rowIndex].Width = rect.Width - 5;
-					_clbAttrList[rowIndex].Visible = true;
+					_clbAttrList[controlIndex].Left = rect.Left + 1;
+					_clbAttrList[controlIndex].Top = rect.Top + 1;
+					_clbAttrList[controlIndex].Width = rect.Width - 5;
+					_clbAttrList[controlIndex].Visible = true;
 				}
 				//主要处理多选1类型的列表
 				else if (ConfigAttrDispType.RadioButton == _attrColumnInfo[i].DispType)
 				{
-					if (dgvCfgEditor.Rows[i].Height < _rbtnlAttrList[rowIndex].PreferredHeight + 5)
+					if (dgvCfgEditor.Rows[i].Height < _rbtnlAttrList[controlIndex].PreferredHeight + 5)
 					{
-						dgvCfgEditor.Rows[i].Height = _rbtnlAttrList[rowIndex].PreferredHeight + 5;  //调整体高度
+						dgvCfgEditor.Rows[i].Height = _rbtnlAttrList[controlIndex].PreferredHeight + 5;  //调整体高度
 					}
-					_rbtnlAttrList[rowIndex].Height = _rbtnlAttrList[rowIndex].PreferredHeight;
+					_rbtnlAttrList[controlIndex].Height = _rbtnlAttrList[controlIndex].PreferredHeight;
 					rect = dgvCfgEditor.GetCellDisplayRectangle(CHECKEDLISTBOX_COLUMN_INDEX, i, false);
-					_rbtnlAttrList[rowIndex].Left = rect.Left + 1;
-					_rbtnlAttrList[rowIndex].Top = rect.Top + 1;
-					_rbtnlAttrList[rowIndex].Width = rect.Width - 5;
-					_rbtnlAttrList[rowIndex].Visible = true;
+					_rbtnlAttrList[controlIndex].Left = rect.Left + 1;
+					_rbtnlAttrList[controlIndex].Top = rect.Top + 1;
+					_rbtnlAttrList[controlIndex].Width = rect.Width - 5;
+					_rbtnlAttrList[controlIndex].Visible = true;
 				}
 				//************（处理文本框控件）************
 				else
 				{
-					if (dgvCfgEditor.Rows[i].Height < _tbList[rowIndex].PreferredHeight + 5)
+					if (dgvCfgEditor.Rows[i].Height < _tbList[controlIndex].PreferredHeight + 5)
 					{
-						dgvCfgEditor.Rows[i].Height = _tbList[rowIndex].PreferredHeight + 5;
+						dgvCfgEditor.Rows[i].Height = _tbList[controlIndex].PreferredHeight + 5;
 					}
-					_tbList[rowIndex].Height = _tbList[rowIndex].PreferredHeight;
+					_tbList[controlIndex].Height = _tbList[controlIndex].PreferredHeight;
 					rect = dgvCfgEditor.GetCellDisplayRectangle(CHECKEDLISTBOX_COLUMN_INDEX, i, false);
-					_tbList[rowIndex].Left = rect.Left + 1;
-					_tbList[rowIndex].Top = rect.Top + 1;
-					_tbList[rowIndex].Width = rect.Width - 5;
-					_tbList[rowIndex].Visible = true;
+					_tbList[controlIndex].Left = rect.Left + 1;
+					_tbList[controlIndex].Top = rect.Top + 1;
+					_tbList[controlIndex].Width = rect.Width - 5;
+					_tbList[controlIndex].Visible = true;
 				}
 			}
 		}
