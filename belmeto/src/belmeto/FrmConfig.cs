@@ -648,8 +648,7 @@ namespace belmeto
 						}
 					}
 
-					string cfgId = ccd.CfgId;
-					_mcuTemp.SetConfigDatas(cfgId, bytes);
+					_mcuTemp.SetConfigDatas(ccd.CfgId, bytes);
 					ShowConflictMsg();
 					SetTextBoxValueOfGrid(bytes, tbTemp);
 				}
