@@ -133,35 +133,35 @@ namespace Writer.View
 		}
 		/// <summary>
 		/// Reads a 16-bit little-endian date word at startaddr, with the minor version at +2 and
-		/// the major at +3. The word is day + 31 * month, and month is split by 12 into year and
-		/// mouth. For example, word 4669 gives day 19, month 150, year 6 and mouth 12, so the text
+		/// the major at +3. The word is day + 31 * monthCount, and monthCount is split by 12 into month and
+		/// year. For example, word 4669 gives day 19, monthCount 150, month 6 and year 12, so the text
 		/// is "120719".
 		/// </summary>
 		private string GetVerFromCode(byte[] code, int startaddr)
 		{
-			int ver = (int)((code[startaddr + 1] * 256) + code[startaddr]);
-			uint day = (uint)(ver % 31);
-			uint month = (uint)(ver / 31);
-			uint year = month % 12;
-			uint mouth = month / 12;
-			// A day of 0 borrows from the previous unit. For example, 4650 becomes day 31 and year
+			int dateWord = (int)((code[startaddr + 1] * 256) + code[startaddr]);
+			uint day = (uint)(dateWord % 31);
+			uint monthCount = (uint)(dateWord / 31);
+			uint month = monthCount % 12;
+			uint year = monthCount / 12;
+			// A day of 0 borrows from the previous unit. For example, 4650 becomes day 31 and month
 			// 5, giving "120631".
 			if (day == 0)
 			{
-				if (year == 0)
+				if (month == 0)
 				{
 					day = 31;
-					year = 11;
-					mouth--;
+					month = 11;
+					year--;
 				}
 				else
 				{
 					day = 31;
-					year--;
+					month--;
 				}
 			}
-			string yymmdd = mouth.ToString("D2");
-			yymmdd += (year + 1).ToString("D2");
+			string yymmdd = year.ToString("D2");
+			yymmdd += (month + 1).ToString("D2");
 			yymmdd += day.ToString("D2");
 			return string.Format(" V{0}.{1}-{2}", code[startaddr + 3].ToString(), code[startaddr + 2].ToString("D2"), yymmdd);
 		}
