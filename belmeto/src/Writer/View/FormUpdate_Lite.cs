@@ -499,11 +499,11 @@ namespace Writer.View
         /// </summary>
         private string GetVerFromCode(byte[] code, int startaddr)
         {
-            var val = code[startaddr + 1] * 256 + code[startaddr];
-            var day = (uint)val % 31u;
-            var v1 = (uint)val / 31u;
-            var month = v1 % 12u;
-            var year = v1 / 12u;
+            var dateWord = code[startaddr + 1] * 256 + code[startaddr];
+            var day = (uint)dateWord % 31u;
+            var monthCount = (uint)dateWord / 31u;
+            var month = monthCount % 12u;
+            var year = monthCount / 12u;
             if (day == 0)
             {
                 if (month == 0)
