@@ -267,7 +267,7 @@ namespace Writer.View
 
         bool WriteCodePage(byte[] buffer, byte page)
         {
-            int non_write = 0;
+            int offset = 0;
             byte[] inbuffer = new byte[64];
             byte[] outbuffer = null;
 
@@ -279,40 +279,40 @@ namespace Writer.View
             //先处理一下 0 所在的那一块，第一次写是写入 PAGE 0 导致的
             if (!EraseCodePage(0)) return false;
 
-            non_write = 0;
-            while (buffer.Length > non_write)
+            offset = 0;
+            while (buffer.Length > offset)
             {
                 // Each report carries 5 header bytes plus up to 57 data bytes. Byte 0 holds the
                 // used size, 2–3 hold the little-endian offset within the page, and 4 holds the
                 // chunk length. A 2048-byte page takes 35 full chunks and a final 53-byte one with
                 // byte 0 set to 58.
-                if ((buffer.Length - non_write) > 57)
+                if ((buffer.Length - offset) > 57)
                 {
                     inbuffer[0] = 62;
                     inbuffer[1] = 11;
-                    inbuffer[2] = (byte)((non_write));
-                    inbuffer[3] = (byte)((non_write) >> 8);
+                    inbuffer[2] = (byte)((offset));
+                    inbuffer[3] = (byte)((offset) >> 8);
                     inbuffer[4] = 57;
                     for (int i = 0; i < 57; i++)
                     {
-                        inbuffer[5 + i] = buffer[non_write + i];
+                        inbuffer[5 + i] = buffer[offset + i];
                     }
 
-                    non_write += 57;
+                    offset += 57;
                 }
                 else
                 {
-                    inbuffer[0] = (byte)(5 + buffer.Length - non_write);
+                    inbuffer[0] = (byte)(5 + buffer.Length - offset);
                     inbuffer[1] = 11;
-                    inbuffer[2] = (byte)((non_write));
-                    inbuffer[3] = (byte)((non_write) >> 8);
-                    inbuffer[4] = (byte)(buffer.Length - non_write);
-                    for (int i = 0; i < (buffer.Length - non_write); i++)
+                    inbuffer[2] = (byte)((offset));
+                    inbuffer[3] = (byte)((offset) >> 8);
+                    inbuffer[4] = (byte)(buffer.Length - offset);
+                    for (int i = 0; i < (buffer.Length - offset); i++)
                     {
-                        inbuffer[5 + i] = buffer[non_write + i];
+                        inbuffer[5 + i] = buffer[offset + i];
                     }
 
-                    non_write += (buffer.Length - non_write);
+                    offset += (buffer.Length - offset);
                 }
                 _cmsbootsim.UsbSetProtocol(ref inbuffer);
                 _cmsbootsim.WriteReport(inbuffer);
@@ -445,7 +445,7 @@ namespace Writer.View
             code[208 + 7] = (byte)(codelen >> 24);
 
             byte[] buffer = new byte[3072];
-            int nonwrite = 0;
+            int offset = 0;
             byte curpage;
             // For example, 5000 bytes give step 3 and are written as pages of 2048, 2048 and 904
             // bytes.
@@ -455,7 +455,7 @@ namespace Writer.View
             // Writing starts at page 16. 16 × PAGESIZE is 0x8000, the same offset carried in the
             // address bytes that VerifyCode sends.
             curpage = 16;
-            nonwrite = 0;
+            offset = 0;
 
             // The 0x5A call comes before the page writes and the 0xA5 call after them, so the
             // writes sit between the two.
@@ -465,21 +465,21 @@ namespace Writer.View
                 return false;
             }
 
-            while (code.Count > nonwrite)
+            while (code.Count > offset)
             {
-                if ((code.Count - nonwrite) > PAGESIZE)
+                if ((code.Count - offset) > PAGESIZE)
                 {
-                    Array.ConstrainedCopy(code.ToArray(), nonwrite, buffer, 0, PAGESIZE);
+                    Array.ConstrainedCopy(code.ToArray(), offset, buffer, 0, PAGESIZE);
                     // After the first full page the buffer stays PAGESIZE long. Only the last
                     // chunk shrinks it, so every copy fits.
                     Array.Resize(ref buffer, PAGESIZE);
-                    nonwrite += PAGESIZE;
+                    offset += PAGESIZE;
                 }
                 else
                 {
-                    Array.ConstrainedCopy(code.ToArray(), nonwrite, buffer, 0, code.Count - nonwrite);
-                    Array.Resize(ref buffer, code.Count - nonwrite);
-                    nonwrite += (code.Count - nonwrite);
+                    Array.ConstrainedCopy(code.ToArray(), offset, buffer, 0, code.Count - offset);
+                    Array.Resize(ref buffer, code.Count - offset);
+                    offset += (code.Count - offset);
                 }
 
                 if (false == WriteCodePage(buffer, curpage++))
