@@ -450,7 +450,7 @@ namespace Writer.View
             // For example, 5000 bytes give step 3 and are written as pages of 2048, 2048 and 904
             // bytes.
             int step = code.Count / PAGESIZE + 1;
-            int i1 = 0;
+            int pagesWritten = 0;
 
             // Writing starts at page 16. 16 × PAGESIZE is 0x8000, the same offset carried in the
             // address bytes that VerifyCode sends.
@@ -489,8 +489,8 @@ namespace Writer.View
                 }
                 else
                 {
-                    i1++;
-                    progressBar1.Value = progress_start + (int)(( (double)i1 / (double)step) * (double)(progress_end - progress_start));
+                    pagesWritten++;
+                    progressBar1.Value = progress_start + (int)(( (double)pagesWritten / (double)step) * (double)(progress_end - progress_start));
                     // The whole upgrade runs on the UI thread, so this call is what lets the
                     // progress bar repaint between pages.
                     Application.DoEvents();
