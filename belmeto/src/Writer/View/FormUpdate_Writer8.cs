@@ -401,7 +401,7 @@ namespace Writer.View
 			// bytes.
 			byte[] temp = new byte[3072];
 			// Device pages are numbered from 0x10 and go up by one for each chunk.
-			byte tcode = 0x10;
+			byte page = 0x10;
 			int cnt = 0;
 			int finish = 0;
 			byte[] report = new byte[64];
@@ -430,7 +430,7 @@ namespace Writer.View
 					Array.Resize(ref temp, (code.Length - cnt));
 					cnt += code.Length - cnt;
 				}
-				if (!WriteCodePage(temp, tcode++))
+				if (!WriteCodePage(temp, page++))
 				{
 					MessageBox.Show(WriterStrings.UpgradeError, WriterStrings.UpgradeError, MessageBoxButtons.OK);
 					return;
@@ -518,7 +518,7 @@ namespace Writer.View
 
 
 			byte[] temp = new byte[3072];
-			byte tcode = 0x10;
+			byte page = 0x10;
 			int cnt = 0;
 			int finish = 0;
 
@@ -544,7 +544,7 @@ namespace Writer.View
 					Array.Resize(ref temp, (code.Count - cnt));
 					cnt += code.Count - cnt;
 				}
-				if (!WriteCodePage(temp, tcode++))
+				if (!WriteCodePage(temp, page++))
 				{
 					MessageBox.Show(WriterStrings.UpgradeError, WriterStrings.UpgradeError, MessageBoxButtons.OK);
 					return;
