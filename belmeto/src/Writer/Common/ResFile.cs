@@ -89,7 +89,7 @@ namespace Writer.Common
             ss.Close();
         }
 
-        private string[] Get_ResNames(string FilePath, string ResourceType = "")
+        private string[] Get_ResNames(string FilePath, string ResourceName = "")
         {
             try
             {
@@ -100,15 +100,15 @@ namespace Writer.Common
                 }
 
                 // An empty name picks the last manifest resource.
-                if (ResourceType == "")
+                if (ResourceName == "")
                 {
                     string[] resTableNames = a.GetManifestResourceNames();
-                    ResourceType = resTableNames[resTableNames.Length - 1];
+                    ResourceName = resTableNames[resTableNames.Length - 1];
                 }
 
                 int index = 0;
                 string[] returnString;
-                Stream s = a.GetManifestResourceStream(ResourceType);
+                Stream s = a.GetManifestResourceStream(ResourceName);
                 ResourceReader r = new ResourceReader(s);
                 System.Collections.IDictionaryEnumerator id = r.GetEnumerator();
                 // With no entries the result is a one-element array holding null. Each key grows
