@@ -110,12 +110,12 @@ namespace Writer.Common
                 string[] returnString;
                 Stream s = a.GetManifestResourceStream(ResourceName);
                 ResourceReader r = new ResourceReader(s);
-                System.Collections.IDictionaryEnumerator id = r.GetEnumerator();
+                System.Collections.IDictionaryEnumerator enumerator = r.GetEnumerator();
                 // With no entries the result is a one-element array holding null. Each key grows
                 // the array by one and copies the earlier names across.
                 returnString = new string[1];
-                id.Reset();
-                while (id.MoveNext() == true)
+                enumerator.Reset();
+                while (enumerator.MoveNext() == true)
                 {
                     string[] tmpString = returnString;
                     returnString = new string[index + 1];
@@ -123,7 +123,7 @@ namespace Writer.Common
                     {
                         Array.Copy(tmpString, returnString, Math.Min(index + 1, tmpString.Length));
                     }
-                    returnString[index] = (string)id.Key;
+                    returnString[index] = (string)enumerator.Key;
                     index++;
                 }
                 r.Close();
