@@ -139,7 +139,7 @@ namespace Writer.View
 		/// </summary>
 		private string GetVerFromCode(byte[] code, int startaddr)
 		{
-			int dateWord = (int)((code[startaddr + 1] * 256) + code[startaddr]);
+			int dateWord = (code[startaddr + 1] * 256) + code[startaddr];
 			uint day = (uint)(dateWord % 31);
 			uint monthCount = (uint)(dateWord / 31);
 			uint month = monthCount % 12;
@@ -436,7 +436,7 @@ namespace Writer.View
 					return;
 				}
 				finish++;
-				progressBar1.Value = ((int)(finish * 100 / page_sum));
+				progressBar1.Value = finish * 100 / page_sum;
 				// Lets the form repaint while the USB loop blocks the UI thread.
 				Application.DoEvents();
 			}
@@ -503,7 +503,7 @@ namespace Writer.View
 			// length. The image must be longer than 0xD7 bytes.
 			for (int i = 0; i < 8; i++)
 			{
-				code[0xD0 + i] = (byte)(0);
+				code[0xD0 + i] = 0;
 			}
 			UInt32 crc = Global.GetCRC16L_1021_FFFF_0000_Type2(code);
 			UInt32 length = (UInt32)code.Count;
@@ -550,7 +550,7 @@ namespace Writer.View
 					return;
 				}
 				finish++;
-				progressBar1.Value = ((int)(finish * 100 / page_sum));
+				progressBar1.Value = finish * 100 / page_sum;
 				Application.DoEvents();
 			}
 			WriteCodeUnlock(0xA5);
