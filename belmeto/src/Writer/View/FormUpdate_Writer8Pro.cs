@@ -490,7 +490,7 @@ namespace Writer.View
                 else
                 {
                     pagesWritten++;
-                    progressBar1.Value = progress_start + (int)(( (double)pagesWritten / (double)step) * (double)(progress_end - progress_start));
+                    progressBar1.Value = progress_start + (int)(( (double)pagesWritten / step) * (progress_end - progress_start));
                     // The whole upgrade runs on the UI thread, so this call is what lets the
                     // progress bar repaint between pages.
                     Application.DoEvents();
