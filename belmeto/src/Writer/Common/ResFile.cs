@@ -177,7 +177,7 @@ namespace Writer.Common
             // The output is a 4-byte length prefix in BitConverter byte order, followed by the
             // file. A 10-byte file becomes 14 bytes starting 0A 00 00 00 on a little-endian
             // machine.
-            byte[] lenbuffer = BitConverter.GetBytes(Convert.ToInt32(FileBuffer.Length));
+            byte[] lenbuffer = BitConverter.GetBytes(FileBuffer.Length);
 
             byte[] ByteResource = new byte[FileBuffer.Length + 4];
             for(int i=0; i<ByteResource.Length; i++)
@@ -201,7 +201,7 @@ namespace Writer.Common
         public static byte[] FormatResourceFromStream(byte[] FileData)
         {
             // Same layout as Get_ResourceFromFile, built from bytes already in memory.
-            byte[] lenbuffer = BitConverter.GetBytes(Convert.ToInt32(FileData.Length));
+            byte[] lenbuffer = BitConverter.GetBytes(FileData.Length);
 
             byte[] ByteResource = new byte[FileData.Length + 4];
             for (int i = 0; i < ByteResource.Length; i++)
