@@ -26,14 +26,14 @@ namespace belmeto {
         /// <returns></returns>
         public static bool FileIsExist(string filePath)
         {
-            bool flag = true;
+            bool exists = true;
             if (!File.Exists(filePath))
             {
-                flag = false;
+                exists = false;
                 string errInfo = filePath + " not exist!";
                 Logger.Instance.WriteLog(errInfo, LogType.Error);
             }
-            return flag;
+            return exists;
         }
 
         /// <summary>
@@ -99,27 +99,27 @@ namespace belmeto {
         /// <returns></returns>
         public static void GetAllKeyNames(string section, string filePath,List<string> keyList)
         {
-            int i = 0;
+            int length = 0;
             int m = 0;
             byte[] buffer = new byte[2048];
             
             // Passing the upper bound (2047) leaves one byte of the 2048-byte buffer unused. Names
             // past that limit are cut off by the API.
-            i = GetPrivateProfileString(section, null, null, buffer, buffer.GetUpperBound(0), filePath);
-            if (i > 0)
+            length = GetPrivateProfileString(section, null, null, buffer, buffer.GetUpperBound(0), filePath);
+            if (length > 0)
             {
                 m = 0;
                 int n = 0;
-                // Splits the buffer on each zero byte. Text after the last zero within i is not
+                // Splits the buffer on each zero byte. Text after the last zero within length is not
                 // added.
-                for (m = 0; m < i; m++)
+                for (m = 0; m < length; m++)
                 {
                     if (buffer[m] == 0)
                     {
-                        string aa = Encoding.Default.GetString(buffer, n, m - n).Trim();
+                        string keyName = Encoding.Default.GetString(buffer, n, m - n).Trim();
                         n = m + 1;
-                        if (aa != "")
-                            keyList.Add(aa);
+                        if (keyName != "")
+                            keyList.Add(keyName);
                     }
                 }
             }
@@ -131,14 +131,14 @@ namespace belmeto {
         /// <param name="section"></param>
         /// <param name="filePath"></param>
         /// <returns></returns>
-        public static void GetAllKeyValues(string section, string filePath, List<string> keyList)
+        public static void GetAllKeyValues(string section, string filePath, List<string> valueList)
         {
             try
             {
                 using (StreamReader sr = new StreamReader(filePath, Encoding.Default))
                 {
                     bool found = false;
-                    keyList.Clear();
+                    valueList.Clear();
                     while (sr.Peek() >= 0)
                     {
                         string line = sr.ReadLine();
@@ -163,7 +163,7 @@ namespace belmeto {
                                 // holds no value.
                                 string[] sList = line.Split(new char[] { '=' }, 2);
                                 if (sList.Length == 2)
-                                    keyList.Add(sList[1]);
+                                    valueList.Add(sList[1]);
                             }
 
                         }
@@ -183,15 +183,15 @@ namespace belmeto {
         /// <returns></returns>
         public static void GetAllSections(string filePath,List<string> sectionList)
         {
-            int i = 0;
+            int length = 0;
             byte[] buffer = new byte[1024];
             
-            i = GetPrivateProfileString(null, null, null, buffer, buffer.GetUpperBound(0), filePath);
-            if (i > 0)
+            length = GetPrivateProfileString(null, null, null, buffer, buffer.GetUpperBound(0), filePath);
+            if (length > 0)
             {
                 int m = 0;
                 int n = 0;
-                for (m = 0; m < i; m++)
+                for (m = 0; m < length; m++)
                 {
                     if (buffer[m] == 0)
                     {
@@ -213,18 +213,18 @@ namespace belmeto {
         /// <returns></returns>
         public static string GetKeyValue(string section, string key, string filePath)
         {
-            int i = 0;
+            int length = 0;
             string str = string.Empty;
             byte[] buffer = new byte[128];
             
-            i = GetPrivateProfileString(section, key, null, buffer, buffer.GetUpperBound(0), filePath);
+            length = GetPrivateProfileString(section, key, null, buffer, buffer.GetUpperBound(0), filePath);
 
-            if (i == 0)
+            if (length == 0)
             {
                 return string.Empty;
             }
             // Code page 0 is the system ANSI code page, matching the bytes the ANSI API returns.
-            str = Encoding.GetEncoding(0).GetString(buffer, 0, i).Trim();
+            str = Encoding.GetEncoding(0).GetString(buffer, 0, length).Trim();
             return str;
         }
 
