@@ -214,7 +214,6 @@ namespace belmeto {
         public static string GetKeyValue(string section, string key, string filePath)
         {
             int length = 0;
-            string str = string.Empty;
             byte[] buffer = new byte[128];
             
             length = GetPrivateProfileString(section, key, null, buffer, buffer.GetUpperBound(0), filePath);
@@ -224,8 +223,7 @@ namespace belmeto {
                 return string.Empty;
             }
             // Code page 0 is the system ANSI code page, matching the bytes the ANSI API returns.
-            str = Encoding.GetEncoding(0).GetString(buffer, 0, length).Trim();
-            return str;
+            return Encoding.GetEncoding(0).GetString(buffer, 0, length).Trim();
         }
 
         /// <summary>
