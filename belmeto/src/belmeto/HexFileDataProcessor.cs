@@ -140,11 +140,11 @@ namespace belmeto
 
                 bool isIncludeEEData = false;
 
-                foreach (KeyValuePair<int, List<byte>> de in _allDatas)
+                foreach (KeyValuePair<int, List<byte>> record in _allDatas)
                 {
-                    for (int i = 0; i < de.Value.Count; i++)
+                    for (int i = 0; i < record.Value.Count; i++)
                     {
-                        dataAddr = de.Key + i;
+                        dataAddr = record.Key + i;
 
                         // rom area include ee area,so remove it
                         if (dataAddr >= eeStartAddr && dataAddr < eeEndAddr) // ee
@@ -167,7 +167,7 @@ namespace belmeto
 
                                 // The index is the offset from the ROM start, so RomDatas must
                                 // hold at least romEndAddr - romStartAddr bytes.
-                                Global.mcu.RomDatas[(dataAddr - romStartAddr)] = de.Value[i];
+                                Global.mcu.RomDatas[(dataAddr - romStartAddr)] = record.Value[i];
 
                                 // Records come in ascending address order, so the first hit is the
                                 // lowest address and the last hit is the highest.
@@ -202,11 +202,11 @@ namespace belmeto
                 if (Global.mcu.BootRomDatas.Count > 0)
                 {
                     int dataAddr = 0;
-                    foreach (KeyValuePair<int, List<byte>> de in _allDatas)
+                    foreach (KeyValuePair<int, List<byte>> record in _allDatas)
                     {
-                        for (int i = 0; i < de.Value.Count; i++)
+                        for (int i = 0; i < record.Value.Count; i++)
                         {
-                            dataAddr = de.Key + i;
+                            dataAddr = record.Key + i;
 
                             if (dataAddr >= Global.mcu.BootRomDatas.Count)
                             {
@@ -216,7 +216,7 @@ namespace belmeto
                             }
                             else
                             {
-                                Global.mcu.BootRomDatas[dataAddr] = de.Value[i];
+                                Global.mcu.BootRomDatas[dataAddr] = record.Value[i];
                             }
                         }
                     }
@@ -257,11 +257,11 @@ namespace belmeto
 
                     bool isBreak = false;
 
-                    foreach (KeyValuePair<int, List<byte>> de in _allDatas)
+                    foreach (KeyValuePair<int, List<byte>> record in _allDatas)
                     {
-                        for (int i = 0; i < de.Value.Count; i++)
+                        for (int i = 0; i < record.Value.Count; i++)
                         {
-                            dataAddr = de.Key + i;
+                            dataAddr = record.Key + i;
 
                             if (dataAddr >= eeStartAddr)
                             {
@@ -272,7 +272,7 @@ namespace belmeto
                                         _addrInfos[DataType.Eeprom].StartDataAddr = dataAddr;
                                     }
 
-                                    Global.mcu.EeDatas[(dataAddr - eeStartAddr)] = de.Value[i];
+                                    Global.mcu.EeDatas[(dataAddr - eeStartAddr)] = record.Value[i];
 
                                     _addrInfos[DataType.Eeprom].EndDataAddr = dataAddr;
                                 }
@@ -295,11 +295,11 @@ namespace belmeto
                 }
                 else
                 {
-                    foreach (KeyValuePair<int, List<byte>> de in _allDatas)
+                    foreach (KeyValuePair<int, List<byte>> record in _allDatas)
                     {
-                        for (int i = 0; i < de.Value.Count; i++)
+                        for (int i = 0; i < record.Value.Count; i++)
                         {
-                            dataAddr = de.Key + i;
+                            dataAddr = record.Key + i;
 
                             if (dataAddr >= Global.mcu.EeDatas.Count)
                             {
@@ -307,7 +307,7 @@ namespace belmeto
                             }
                             else
                             {
-                                Global.mcu.EeDatas[dataAddr] = de.Value[i];
+                                Global.mcu.EeDatas[dataAddr] = record.Value[i];
                             }
                         }
                     }
@@ -335,7 +335,7 @@ namespace belmeto
             // checksum. The record checksum is not read here.
             using (StreamReader sr = new StreamReader(_fileName, System.Text.Encoding.Default))
             {
-                byte    checka      = 0;        // record types
+                byte    recordType  = 0;        // record types
                 int     dataLen     = 0;
                 int     dataAddr    = 0;
                 string  line;
@@ -355,15 +355,15 @@ namespace belmeto
                         // Characters 1-2 hold the data length and characters 7-8 hold the record
                         // type.
                         dataLen = Convert.ToInt32(line.Substring(1, 2), 0x10);
-                        checka = Convert.ToByte(line.Substring(7, 2), 0x10);
+                        recordType = Convert.ToByte(line.Substring(7, 2), 0x10);
 
-                        if (1 == checka)
+                        if (1 == recordType)
                         {
                             // A type 01 record ends parsing, and any lines after it are ignored.
                             break;     // file end identifier
                         }
 						// 如果是扩展地址行，暂存高位地址
-                        else if (2 == checka || 4 == checka)
+                        else if (2 == recordType || 4 == recordType)
                         {
                             // Type 02 gives a segment base (value × 16) and type 04 gives a linear
                             // base (value << 16). For example, ":020000040001F9" sets orgAddress
@@ -379,11 +379,11 @@ namespace belmeto
                                 orgAddress += (Convert.ToByte(strData.Substring(i * 2, 2), 0x10) << ((dataLen - (1 + i)) << 3));
                             }
 
-                            if (2 == checka)
+                            if (2 == recordType)
                             {
                                 orgAddress <<= 4;
                             }
-                            else if (4 == checka)
+                            else if (4 == recordType)
                             {
                                 orgAddress <<= 16;
                             }
@@ -396,7 +396,7 @@ namespace belmeto
 
                         // Zero-length data records and other record types, such as 03 or 05, are
                         // skipped.
-                        if (dataLen > 0 && (checka == 0))         // and data line position
+                        if (dataLen > 0 && (recordType == 0))         // and data line position
                         {
                             strData = line.Substring(9, dataLen << 1);    // data string
 
@@ -489,7 +489,7 @@ namespace belmeto
                     currentDataLenPerLine = dataLen - indexOfData;
                 }
 
-                string strTemp;
+                string recordText;
 
                 // A record that would cross 0xFFFF is cut at the boundary, followed by a type 04
                 // record for the next 64 KiB. For example, addr 0xFFF8 with 16 bytes gives an
@@ -504,35 +504,35 @@ namespace belmeto
                     // addr at 0x10000. Then only the extended address record is written.
                     if (currentDataLenPerLine > 0)
                     {
-                        strTemp = string.Format("{0:X2}{1:X4}00", currentDataLenPerLine, addr);
+                        recordText = string.Format("{0:X2}{1:X4}00", currentDataLenPerLine, addr);
 
                         for (int i = 0; i < currentDataLenPerLine; i++)
                         {
-                            strTemp += string.Format("{0:X2}", datas[indexOfData++]);
+                            recordText += string.Format("{0:X2}", datas[indexOfData++]);
                         }
 
-                        stringBuilder.AppendFormat(":{0}{1:X2}\r\n", strTemp, GetChecksum(strTemp));
+                        stringBuilder.AppendFormat(":{0}{1:X2}\r\n", recordText, GetChecksum(recordText));
 
                         addr += currentDataLenPerLine;
                     }
 
                     // The upper 16 address bits: for example, 0x10000 >> 16 gives "0001".
-                    strTemp = string.Format("02000004{0:X4}", (orgAdrr >> 0x10));
+                    recordText = string.Format("02000004{0:X4}", (orgAdrr >> 0x10));
 
-                    stringBuilder.AppendFormat(":{0}{1:X2}\r\n", strTemp, GetChecksum(strTemp));
+                    stringBuilder.AppendFormat(":{0}{1:X2}\r\n", recordText, GetChecksum(recordText));
 
                     addr = 0;
                 }
                 else
                 {
-                    strTemp = string.Format("{0:X2}{1:X4}00", currentDataLenPerLine, addr);
+                    recordText = string.Format("{0:X2}{1:X4}00", currentDataLenPerLine, addr);
 
                     for (int i = 0; i < currentDataLenPerLine; i++)
                     {
-                        strTemp += string.Format("{0:X2}", datas[indexOfData++]);
+                        recordText += string.Format("{0:X2}", datas[indexOfData++]);
                     }
 
-                    stringBuilder.AppendFormat(":{0}{1:X2}\r\n", strTemp, GetChecksum(strTemp));
+                    stringBuilder.AppendFormat(":{0}{1:X2}\r\n", recordText, GetChecksum(recordText));
 
                     addr += currentDataLenPerLine;
                 }
