@@ -156,9 +156,9 @@ namespace belmeto
                             GetDataSize(datas, ref offset, ref len);
                             if (len > 0)
                             {
-                                byte[] tdata = new byte[len];
-                                datas.CopyTo(offset, tdata, 0, len);
-                                Global.mcu.RcodeDatas.DecodeByteStream(tdata);
+                                byte[] rollingCodeBytes = new byte[len];
+                                datas.CopyTo(offset, rollingCodeBytes, 0, len);
+                                Global.mcu.RcodeDatas.DecodeByteStream(rollingCodeBytes);
                                 offset += len;
                             }
                             break;
@@ -281,11 +281,11 @@ namespace belmeto
             #endregion
             #region 配置区数据
             datas.Add((byte)FileDataType.ConfigData);
-            List<byte> tmp = Global.mcu.CfgDataProcessor.GetConfigByteDatas();
-            SetDataSize(tmp.Count, datas);
-            for (i = 0; i < tmp.Count; i++)
+            List<byte> configBytes = Global.mcu.CfgDataProcessor.GetConfigByteDatas();
+            SetDataSize(configBytes.Count, datas);
+            for (i = 0; i < configBytes.Count; i++)
             {
-                datas.Add(tmp[i]);
+                datas.Add(configBytes[i]);
             }
             #endregion
             #region EEPROM数据
@@ -309,53 +309,53 @@ namespace belmeto
             }
             #endregion
             #region 离线编程选项
-            int td = 0;
+            int optionValue = 0;
             datas.Add((byte)FileDataType.PowerDataType);
             SetDataSize(1, datas);
-            td = Global.OfflineOption0 & 0x7;
-            datas.Add((byte)td);
+            optionValue = Global.OfflineOption0 & 0x7;
+            datas.Add((byte)optionValue);
 
             datas.Add((byte)FileDataType.IsIncludeErase);
             SetDataSize(1, datas);
-            td = (Global.OfflineOption0 & 0x8) >> 3;
-            datas.Add((byte)td);
+            optionValue = (Global.OfflineOption0 & 0x8) >> 3;
+            datas.Add((byte)optionValue);
 
             datas.Add((byte)FileDataType.IsIncludeDataRegion);
             SetDataSize(1, datas);
-            td = (Global.OfflineOption0 & 0x10) >> 4;
-            datas.Add((byte)td);
+            optionValue = (Global.OfflineOption0 & 0x10) >> 4;
+            datas.Add((byte)optionValue);
 
             datas.Add((byte)FileDataType.WriterMethod);
             SetDataSize(1, datas);
-            td = (Global.OfflineOption0 & 0x60) >> 5;
-            datas.Add((byte)td);
+            optionValue = (Global.OfflineOption0 & 0x60) >> 5;
+            datas.Add((byte)optionValue);
 
             datas.Add((byte)FileDataType.EndMethod);
             SetDataSize(1, datas);
-            td = Global.OfflineOption1 & 0x03;
-            datas.Add((byte)td);
+            optionValue = Global.OfflineOption1 & 0x03;
+            datas.Add((byte)optionValue);
 
             datas.Add((byte)FileDataType.IsWriterOkSound);
             SetDataSize(1, datas);
-            td = (Global.OfflineOption1 & 0x04) >> 2;
-            datas.Add((byte)td);
+            optionValue = (Global.OfflineOption1 & 0x04) >> 2;
+            datas.Add((byte)optionValue);
 
             datas.Add((byte)FileDataType.IsWriterFailSound);
             SetDataSize(1, datas);
-            td = (Global.OfflineOption1 & 0x08) >> 3;
-            datas.Add((byte)td);
+            optionValue = (Global.OfflineOption1 & 0x08) >> 3;
+            datas.Add((byte)optionValue);
 
             datas.Add((byte)FileDataType.StartMode);
             SetDataSize(1, datas);
-            td = (Global.OfflineOption0 & 0x80) >> 7;
-            datas.Add((byte)td);
+            optionValue = (Global.OfflineOption0 & 0x80) >> 7;
+            datas.Add((byte)optionValue);
 
-            td = (Global.OfflineOption1 & 0x10) >> 4;
-            if (Global.IsEnableReWriteMode && string.Compare(Global .mcu .McuCrafts ,"OTP", true) == 0 && td == 1)
+            optionValue = (Global.OfflineOption1 & 0x10) >> 4;
+            if (Global.IsEnableReWriteMode && string.Compare(Global .mcu .McuCrafts ,"OTP", true) == 0 && optionValue == 1)
             {
                 datas.Add((byte)FileDataType.RewriteMode);
                 SetDataSize(1, datas);
-                datas.Add((byte)td);
+                datas.Add((byte)optionValue);
             }
             #endregion
             return datas;
