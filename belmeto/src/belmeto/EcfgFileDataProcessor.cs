@@ -111,8 +111,8 @@ namespace belmeto
             writerCount = (UInt32)(writerCount & 0xffff);
 
             //生成时间戳（秒）
-            long ticks = (DateTime.Now.Ticks - 621356256000000000) / 10000;
-            ticks /= 1000;
+            long timestamp = (DateTime.Now.Ticks - 621356256000000000) / 10000;
+            timestamp /= 1000;
 
             //生成随机数种子
             RNGCryptoServiceProvider csp = new RNGCryptoServiceProvider();
@@ -131,10 +131,10 @@ namespace belmeto
             tmpDatas[j++] = 0xaa;
             tmpDatas[j++] = 0x55; 
 
-            tmpDatas[j++] = (byte)(ticks & 0xff);
-            tmpDatas[j++] = (byte)((ticks >> 8) & 0xff);
-            tmpDatas[j++] = (byte)((ticks >> 16) & 0xff);
-            tmpDatas[j++] = (byte)((ticks >> 24) & 0xff);
+            tmpDatas[j++] = (byte)(timestamp & 0xff);
+            tmpDatas[j++] = (byte)((timestamp >> 8) & 0xff);
+            tmpDatas[j++] = (byte)((timestamp >> 16) & 0xff);
+            tmpDatas[j++] = (byte)((timestamp >> 24) & 0xff);
 
             tmpDatas[j++] = (byte)(writerCount & 0xffu);
             tmpDatas[j++] = seedRandom[0];
@@ -158,12 +158,12 @@ namespace belmeto
             
             byte[] name = Encoding.ASCII.GetBytes(Global.mcu.Name).Reverse().ToArray();
 
-            int bsLength = name.Length + 1/*芯片名字长度*/ +
+            int tailLength = name.Length + 1/*芯片名字长度*/ +
                       7/*写器信息长度*/ + 8 /*CRC等*/;
 
             seedRandom = new byte[512];
             csp.GetBytes(seedRandom);
-            for (; offset < (512 - bsLength); offset++)
+            for (; offset < (512 - tailLength); offset++)
             {
                 datas.Add(seedRandom[offset]);
             }
@@ -342,12 +342,12 @@ namespace belmeto
                     datas.Add(0xff);
                 }
             }
-            List<byte> tBytes = Global.mcu.CfgDataProcessor.GetConfigByteDatas();
-            for (i = 0; i < tBytes.Count; i++)
+            List<byte> configBytes = Global.mcu.CfgDataProcessor.GetConfigByteDatas();
+            for (i = 0; i < configBytes.Count; i++)
             {
-                datas.Add(tBytes[i]);
+                datas.Add(configBytes[i]);
             }
-            number = tBytes.Count;
+            number = configBytes.Count;
             while (number % 8 != 0)
             {
                 number++;
