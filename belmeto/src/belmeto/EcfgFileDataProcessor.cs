@@ -108,7 +108,7 @@ namespace belmeto
 
             Global .GetAllCRC ();
 
-            writerCount = (UInt32)(writerCount & 0xffff);
+            writerCount = writerCount & 0xffff;
 
             //生成时间戳（秒）
             long timestamp = (DateTime.Now.Ticks - 621356256000000000) / 10000;
@@ -230,7 +230,7 @@ namespace belmeto
             //OTP加密
             j = Global .mcu .EeDatas.Count;
             tmpDatas[offset++] = (byte)((j >> 16) & 0xff);
-            tmpDatas[offset++] = (byte)1;
+            tmpDatas[offset++] = 1;
 
             //BootRom数量
             i = Global.mcu.BootRomDatas.Count;
@@ -251,9 +251,9 @@ namespace belmeto
                 }
                 else
                 {
-                    tmpDatas[offset++] = (byte)0;
-                    tmpDatas[offset++] = (byte)0;
-                    tmpDatas[offset++] = (byte)0;
+                    tmpDatas[offset++] = 0;
+                    tmpDatas[offset++] = 0;
+                    tmpDatas[offset++] = 0;
                 }
             }
             foreach (byte b in Global.mcu.RcodeDatas.Datas)
@@ -303,7 +303,7 @@ namespace belmeto
 
             for (i = offset; i < 58; i++)
             {
-                tmpDatas[i] = (byte)0xff;
+                tmpDatas[i] = 0xff;
             }
 
             UInt32 crc = Global .GetCRC32(tmpDatas.Skip (2).Take(58 - 2).ToArray());
