@@ -242,8 +242,8 @@ namespace belmeto
             // The buffer holds the 72-byte HIDP_VALUE_CAPS of every input value, and the count
             // the call writes back goes to a copy, not to devCaps.
             short valueCapsLength = devCaps.NumberInputValueCaps;
-            byte[] u = new byte[valueCapsLength * 72];
-            Winapi.HidP_GetValueCaps(HIDP_REPORT_TYPE.HidP_Input, u, ref valueCapsLength, preparsed_data);
+            byte[] valueCaps = new byte[valueCapsLength * 72];
+            Winapi.HidP_GetValueCaps(HIDP_REPORT_TYPE.HidP_Input, valueCaps, ref valueCapsLength, preparsed_data);
             Winapi.HidD_FreePreparsedData(preparsed_data);
 
         }
@@ -314,9 +314,9 @@ namespace belmeto
                 // The report ID byte is stripped. For example, a 65-byte input report yields the
                 // 64 bytes that UsbCheckProtocol requires. A zero report length leaves success
                 // false, so null is returned.
-                byte[] u =new byte[devCaps.InputReportByteLength-1];
-                Array.ConstrainedCopy(inputReportBuffer, 1, u, 0, devCaps.InputReportByteLength-1);
-                return u;
+                byte[] reportData =new byte[devCaps.InputReportByteLength-1];
+                Array.ConstrainedCopy(inputReportBuffer, 1, reportData, 0, devCaps.InputReportByteLength-1);
+                return reportData;
             }
             else
             {
@@ -384,8 +384,8 @@ namespace belmeto
             Random Rseed = new Random();
             // Next(255) yields 0..254, and a key of 0 leaves the payload unchanged. A new
             // clock-seeded Random in each call can repeat the key for calls made close together.
-            byte RIdGen=(byte)Rseed.Next(255);
-            data[63] = RIdGen;
+            byte key=(byte)Rseed.Next(255);
+            data[63] = key;
             for (byte c = 1; c < data[0]; c++)
             {
                 // The checksum is summed before the XOR, so it covers the plain bytes.
