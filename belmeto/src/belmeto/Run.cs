@@ -212,33 +212,33 @@ namespace belmeto
             }
             Global.mcu.SetConfigDatas(new List<byte>(buf), 0);
             Global.mcu.UpdateBootRomSize();
-            byte[] buf2 = null;
-            sendRet = this.sendCmd.SendReadDataCmd(Global.CMD_READ_DATA, Global.mcu.RomDatas.Count, out buf2);
+            byte[] romBuf = null;
+            sendRet = this.sendCmd.SendReadDataCmd(Global.CMD_READ_DATA, Global.mcu.RomDatas.Count, out romBuf);
             if (!sendRet)
             {
                 return E_ERROR_TYPE.ERROR_READ_DATA;
             }
             // For series 19 the last 8 bytes read are overwritten with 0xFF before storing. This
-            // assumes buf2 holds at least 8 bytes.
+            // assumes romBuf holds at least 8 bytes.
             if(Global.mcu.Series == 19) //处理"有效数据区"的特殊情况
             {
                 for (int i = 0; i < 8; i++)
                 {
-                    buf2[buf2.Count() - i -1] = 255;
+                    romBuf[romBuf.Count() - i -1] = 255;
                 }
             }
-            Global.mcu.SetRomDatas(buf2, 0);
+            Global.mcu.SetRomDatas(romBuf, 0);
             DelegateCollection.OnLoadHexByteProvider(DataType.Rom);
 
             if(Global.mcu.BootRomDatas.Count > 0)
             {
-                byte[] buf3 = null;
-                sendRet = this.sendCmd.SendReadDataCmd(Global.CMD_READ_BOOTROM, Global.mcu.BootRomDatas.Count, out buf3);
+                byte[] bootRomBuf = null;
+                sendRet = this.sendCmd.SendReadDataCmd(Global.CMD_READ_BOOTROM, Global.mcu.BootRomDatas.Count, out bootRomBuf);
                 if (!sendRet)
                 {
                     return E_ERROR_TYPE.ERROR_READ_DATA;
                 }
-                Global.mcu.SetBootRomDatas(buf3, 0);
+                Global.mcu.SetBootRomDatas(bootRomBuf, 0);
                 DelegateCollection.OnLoadHexByteProvider(DataType.BootRom);
             }
 
