@@ -554,9 +554,9 @@ namespace belmeto
             {
                 return err;
             }
-            byte[] ret = null;
+            byte[] reply = null;
             FrmOutput.Instance.LogAppend(WriterStrings.ReadingMCUInfo, Color.Black);
-            err = this.sendCmd.SendReadProtectMcuInfoCmd(out ret);
+            err = this.sendCmd.SendReadProtectMcuInfoCmd(out reply);
             if (err != E_ERROR_TYPE.NO_ERROR)
             {
                 return err;
@@ -564,20 +564,20 @@ namespace belmeto
             // The reply is accepted only when byte 1 echoes the command. A reply with the wrong
             // echo is logged as a failure here and still returns NO_ERROR, so only one stop
             // command is sent.
-            if (ret[1] == Global.CMD_READ_MCUINFO)
+            if (reply[1] == Global.CMD_READ_MCUINFO)
             {
                 // The 16-bit fields are little-endian. For example, bytes 2..3 = 0xAB, 0x12 give
                 // CRC 0x12AB, shown as "12AB".
-                int crc = ret[3] * 256 + ret[2];
-                byte subver = ret[4];
-                byte hardver = ret[5];
-                int num = ret[7] * 256 + ret[6];
+                int crc = reply[3] * 256 + reply[2];
+                byte subver = reply[4];
+                byte hardver = reply[5];
+                int writerNum = reply[7] * 256 + reply[6];
                 string str;
                 str = WriterStrings.ReadingMCUInfoOK + "\n";
                 // Hardware version and sub-version print as "hardver.subver", with the sub-version
                 // padded to two digits. For example, 3 and 5 print as "3.05". The number is padded
                 // to four digits.
-                str += string.Format("  CODE CRC : {0}\nWRITER Ver : {1}.{2}\nWRITER Num : {3}",crc.ToString("X4"), hardver.ToString(), subver.ToString("D2"), num.ToString("D4"));
+                str += string.Format("  CODE CRC : {0}\nWRITER Ver : {1}.{2}\nWRITER Num : {3}",crc.ToString("X4"), hardver.ToString(), subver.ToString("D2"), writerNum.ToString("D4"));
                 FrmOutput.Instance.LogAppend(str, Color.Black);
                 this.SendStopDeviceCmd(E_STOP_DEVICE_MODE.ALL_OK_MODE);
             }
