@@ -730,24 +730,24 @@ namespace belmeto
         private string GetVerFromCode(byte[] code, int startaddr)
         {
             int sum = code[startaddr + 1] * 256 + code[startaddr];
-            uint version = (uint)sum % 31;
-            uint day = (uint)sum / 31;
-            uint month = day % 12;
-            uint year = day / 12;
+            uint day = (uint)sum % 31;
+            uint months = (uint)sum / 31;
+            uint month = months % 12;
+            uint year = months / 12;
             // A remainder of 0 means the last day of the previous month. For example, sum 744
             // gives day 0, month 0, year 2. That becomes day 31, month 11 and year 1, printed as
             // "011231".
-            if (version == 0)
+            if (day == 0)
             {
                 if (month == 0)
                 {
-                    version = 31;
+                    day = 31;
                     month = 11;
                     year--;
                 }
                 else
                 {
-                    version = 31;
+                    day = 31;
                     month--;
                 }
             }
@@ -755,7 +755,7 @@ namespace belmeto
             verstr = year.ToString("D2");
             // Month is stored 0 to 11 and printed 1 to 12.
             verstr += (month + 1).ToString("D2");
-            verstr += version.ToString("D2");
+            verstr += day.ToString("D2");
             return string.Format(" V{0}.{1}-{2}", code[startaddr + 3].ToString(), code[startaddr + 2].ToString("D2"), verstr);
         }
 
