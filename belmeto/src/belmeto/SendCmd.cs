@@ -338,9 +338,9 @@ namespace belmeto
                 }
                 else
                 {
-                    sendData[index++] = (byte)0;
-                    sendData[index++] = (byte)0;
-                    sendData[index++] = (byte)0;
+                    sendData[index++] = 0;
+                    sendData[index++] = 0;
+                    sendData[index++] = 0;
                 }
             }
 
@@ -353,7 +353,7 @@ namespace belmeto
 
             for (i = Global.mcu.RcodeDatas.Datas.Count; i < 4; i++)
             {
-                sendData[index++] = (byte)0;
+                sendData[index++] = 0;
             }
 
             sendData[index++] = Global.mcu.RcodeDatas.Step;
@@ -371,7 +371,7 @@ namespace belmeto
             }
             else
             {
-                sendData[index++] = (byte)(0);
+                sendData[index++] = 0;
             }
             sendData[index++] = Global.OfflineOption1;
 
