@@ -57,12 +57,12 @@ namespace belmeto
         {
             int dataTmp = 0;
             int mcuDataTmp = 0;
-            int tmpIndex = 0;
+            int wordIndex = 0;
             InvalidDataBase invalidData = new InvalidDataBase();
 
             // Word-mode entries are keyed by word number, so both bytes of a word share one key:
             // bytes 6 and 7 both map to key 3.
-            tmpIndex = index / 2;
+            wordIndex = index / 2;
 
             // An even index with no following byte is recorded as that byte alone. The mcuDatas
             // index is not bounds-checked here.
@@ -89,9 +89,9 @@ namespace belmeto
             invalidData.McuData = mcuDataTmp.ToString("X4");
             // Only the first mismatch at an address is kept. A later mismatch in the other byte of
             // the same word is dropped because the whole word was already recorded.
-            if (!InvalidDataPairs.ContainsKey(tmpIndex))
+            if (!InvalidDataPairs.ContainsKey(wordIndex))
             {
-                InvalidDataPairs.Add(tmpIndex, invalidData);
+                InvalidDataPairs.Add(wordIndex, invalidData);
             }
         }
 
