@@ -18,7 +18,7 @@ namespace belmeto
     {
         #region state
         public static Mcu mcu = new Mcu();
-        public static Random ro = new Random();
+        public static Random random = new Random();
         public static byte OfflineOption0;
         public static byte OfflineOption1;
         public static byte OnlinePowerSel;

@@ -458,7 +458,7 @@ namespace belmeto
                 // Next(HexMcu) yields 0 to HexMcu-1, and the mask drops any bit that is clear in
                 // HexMcu. With 0x3FFF the values run up to 0x3FFE. A HexMcu of 0 gives 0, and a
                 // negative HexMcu makes Next throw.
-                int nextNum = Global.ro.Next(HexMcu) & HexMcu;
+                int nextNum = Global.random.Next(HexMcu) & HexMcu;
                 RomDatas[i++] = (byte)(nextNum & 0xff);
                 if (McuType == McuSeriesType.CMSCore)
                 {
@@ -475,7 +475,7 @@ namespace belmeto
             int i = 0;
             while (i < EeDatas.Count)
             {
-                int nextNum = Global.ro.Next(HexMcu) & HexMcu;
+                int nextNum = Global.random.Next(HexMcu) & HexMcu;
                 EeDatas[i++] = (byte)(nextNum & 0xff);
                 // Cell width here follows EEBitNum, matching InitEeDatas.
                 if (EEBitNum > 8 && EEBitNum <= 16)
@@ -493,7 +493,7 @@ namespace belmeto
             int i = 0;
             while (i < BootRomDatas.Count)
             {
-                int nextNum = Global.ro.Next(HexMcu) & HexMcu;
+                int nextNum = Global.random.Next(HexMcu) & HexMcu;
                 BootRomDatas[i++] = (byte)(nextNum & 0xff);
                 if (McuType == McuSeriesType.CMSCore)
                 {
