@@ -154,16 +154,16 @@ namespace belmeto
                 //显示下拉框的配置信息
                 if (cfgData.RadioAttrList.Count > 0)
                 {
-                    string str = cfgData.CfgId;
+                    string configName = cfgData.CfgId;
                     // SelRadioAttrIndex must be a valid index into RadioAttrList.
-                    string str2 = cfgData.RadioAttrList[cfgData.SelRadioAttrIndex];
+                    string configValue = cfgData.RadioAttrList[cfgData.SelRadioAttrIndex];
 
                     ListViewItem itm = new ListViewItem();
-                    itm.Text = str;
-                    itm.SubItems.Add(str2);
+                    itm.Text = configName;
+                    itm.SubItems.Add(configValue);
                     this.lvConfigDisp.Items.Add(itm);
 
-                    _configItemsDic.Add(str, str2);
+                    _configItemsDic.Add(configName, configValue);
                 }
 
                 //显示checkbox的配置信息
@@ -171,12 +171,12 @@ namespace belmeto
                 {
                     // Check box keys take the form "CfgId[Name]", e.g. "A[B]". This keeps them
                     // apart from the plain CfgId rows.
-                    string str = string.Format("{0}[{1}]", cfgData.CfgId, chkAttr.Name);
-                    string str2 = (chkAttr.Checked) ? "ENABLE" : "DISABLE";
+                    string configName = string.Format("{0}[{1}]", cfgData.CfgId, chkAttr.Name);
+                    string configValue = (chkAttr.Checked) ? "ENABLE" : "DISABLE";
 
                     ListViewItem itm = new ListViewItem();
-                    itm.Text = str;
-                    itm.SubItems.Add(str2);
+                    itm.Text = configName;
+                    itm.SubItems.Add(configValue);
                     this.lvConfigDisp.Items.Add(itm);
 
                     _configItemsDic.Add(itm.Text, itm.SubItems[1].Text);
