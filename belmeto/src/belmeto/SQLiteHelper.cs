@@ -53,43 +53,43 @@ namespace belmeto
 
         public bool SQLiteExe(string sql)
         {
-            bool res = false;
+            bool hasRows = false;
             IntPtr sqlPtr = Marshal.StringToHGlobalAnsi(sql);
-            QureyResult retRes = NativeMethod.sqlite_query(sqlPtr);
+            QureyResult nativeResult = NativeMethod.sqlite_query(sqlPtr);
             Marshal.FreeHGlobal(sqlPtr);
             // A query with no rows returns false and leaves the previous ColumnNames and
             // QueryResult in place.
-            if (retRes.nRow > 0 && retRes.nColumn > 0)
+            if (nativeResult.nRow > 0 && nativeResult.nColumn > 0)
             {
                 // The native table holds a header row of column names, then nRow rows in row-major
                 // order. For example, 2 rows by 3 columns give 9 pointers, with the names at 0 to
                 // 2.
-                int cnt = (retRes.nRow + 1) * retRes.nColumn;
-                IntPtr[] arr = new IntPtr[cnt];
-                Marshal.Copy(retRes.pResult, arr, 0, cnt);
+                int cellCount = (nativeResult.nRow + 1) * nativeResult.nColumn;
+                IntPtr[] cellPtrs = new IntPtr[cellCount];
+                Marshal.Copy(nativeResult.pResult, cellPtrs, 0, cellCount);
                 _queryResult.Clear();
                 _columnNames.Clear();
                 int i;
-                for (i = 0; i < retRes.nColumn; i++)    //添加字典键值、列名
+                for (i = 0; i < nativeResult.nColumn; i++)    //添加字典键值、列名
                 {
                     _queryResult.Add(i, new List<string>());
-                    _columnNames.Add(Marshal.PtrToStringAnsi(arr[i]));
+                    _columnNames.Add(Marshal.PtrToStringAnsi(cellPtrs[i]));
                 }
                 // Values are regrouped by column, giving QueryResult[column][row]. NULL cells
                 // become null strings.
-                for (int j = retRes.nColumn; j < cnt; )
+                for (int j = nativeResult.nColumn; j < cellCount; )
                 {
-                    for (int k = 0; k < retRes.nColumn; k++)
+                    for (int k = 0; k < nativeResult.nColumn; k++)
                     {
-                        _queryResult[k].Add(Marshal.PtrToStringAnsi(arr[j++]));
+                        _queryResult[k].Add(Marshal.PtrToStringAnsi(cellPtrs[j++]));
                     }
                 }
-                res = true;
+                hasRows = true;
             }
             // The native result is freed on both paths, after every string has been copied into
             // managed memory.
-            NativeMethod.sqlite_free(retRes);
-            return res;
+            NativeMethod.sqlite_free(nativeResult);
+            return hasRows;
         }
     }
 }
