@@ -17,10 +17,10 @@ namespace belmeto
 		protected override void OnDrawItem(DrawItemEventArgs e)
 		{
 			// First make our DrawItemEventArgs object to pass to the base class.
-			DrawItemEventArgs e2 = new DrawItemEventArgs(e.Graphics, e.Font, new Rectangle(e.Bounds.Location, e.Bounds.Size), e.Index,
+			DrawItemEventArgs blackItemArgs = new DrawItemEventArgs(e.Graphics, e.Font, new Rectangle(e.Bounds.Location, e.Bounds.Size), e.Index,
 														   ((e.State & DrawItemState.Focus) == DrawItemState.Focus ? DrawItemState.Focus : DrawItemState.None), Color.Black, this.BackColor);
 
-			base.OnDrawItem(e2);
+			base.OnDrawItem(blackItemArgs);
 		}
 	}
 }
