@@ -50,6 +50,14 @@ namespace Tests
         /// <summary>Runs a FrmMain menu handler whose file dialog is answered with path (null cancels).</summary>
         static void Menu(string handler, string path)
         {
+            AnswerFileDialog(path);
+            App.Open(() => App.Call(App.Main, handler, null, EventArgs.Empty));
+            App.Answered(milliseconds: 30000);
+        }
+
+        /// <summary>Answers the next file dialog with path (null cancels).</summary>
+        static void AnswerFileDialog(string path)
+        {
             App.Dialogs[FileDialogForm] = form =>
             {
                 var dialog = (FileDialog)App.Field<CommonDialog>(form, "owner");
@@ -58,8 +66,6 @@ namespace Tests
                 typeof(FileDialog).GetMethod(path == null ? "OnClickCancelButton" : "OnClickOpenSaveButton", Private)
                     .Invoke(dialog, new object[] { null, EventArgs.Empty });
             };
-            App.Open(() => App.Call(App.Main, handler, null, EventArgs.Empty));
-            App.Answered(milliseconds: 30000);
         }
 
         static void Open(string path)
@@ -361,6 +367,26 @@ namespace Tests
             File.WriteAllBytes(bin, new byte[] { 2 });
             Assert.True(App.WaitFor(() => Shown("_frmRom")[0] == 2));
             Assert.Contains(WriterStrings.ModifiedFileMessage, App.TakeMessages().Single());
+        }
+
+        [Fact]
+        public void AFileThatCannotBeReadLeavesTheToolbarCommandsWorking()
+        {
+            App.SelectMcu("BM8F4E");
+            string garbled = Temp("garbled.hex");
+            File.WriteAllText(garbled, ":10000000ZZZZ garbled\r\nnot hex at all\r\n");
+            Action<string> toolbar = button => App.Call(App.Main, "toolBar_ItemClicked", null,
+                new ToolStripItemClickedEventArgs(Control<ToolStrip>("toolBar").Items[button]));
+            AnswerFileDialog(garbled);
+            App.Open(() => toolbar("tsbtnOpen"));
+            Exception error = Assert.ThrowsAny<Exception>(() => App.Answered(milliseconds: 30000));
+            while (error is TargetInvocationException)
+                error = error.InnerException;
+            Assert.IsType<ArgumentOutOfRangeException>(error);   // Program.Main's ThreadException handler shows it
+
+            NewLog();
+            toolbar("tsbtnRead");
+            Assert.Contains(WriterStrings.ReadOK, NewLog());
         }
 
         [Fact]

@@ -1009,8 +1009,7 @@ namespace belmeto
 			if (!isBusy)
 			{
 				isBusy = true;
-				this.OpenFile();
-				isBusy = false;
+				try { this.OpenFile(); } finally { isBusy = false; }
 			}
 		}
 
